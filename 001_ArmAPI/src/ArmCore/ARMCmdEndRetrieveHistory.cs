@@ -1,0 +1,34 @@
+using System.Linq;
+
+namespace ArmAPI.ArmCore
+{
+    /// <summary>
+    /// Ends history download; the reply must contain every byte value of the terminate
+    /// acknowledgement.
+    /// </summary>
+    public class ARMCmdEndRetrieveHistory : ARMCmdHandler
+    {
+        byte[] historyTerminateSuccess = new byte[] { 33, 0x0b, 0x00, 0x00, 0xcb, 0x35 };
+        public ARMCmdEndRetrieveHistory()
+        {
+            command = new byte[] { 0x3f, 0x0b, 0x01, 0x00, 0x00 };
+        }
+
+        public override bool ProcessCmd()
+        {
+            if (!base.ProcessCmd())
+            {
+                return false;
+            }
+
+            if (historyTerminateSuccess.Except(rawRcvData).Any())
+            {
+                LastCmdFailed = true;
+                return false;
+            }
+
+            return true;
+        }
+
+    }
+}

@@ -1,0 +1,46 @@
+using Communication;
+
+namespace ArmAPI.ArmCore
+{
+    /// <summary>
+    /// Log read pointer query. ReadPointerLoc stays -1 on any failure.
+    /// </summary>
+    public class ARMCmdReadPointer: ARMCmdHandler
+    {
+        public int ReadPointerLoc { get; set; }
+
+        public ARMCmdReadPointer()
+        {
+            command = CONSTANTS.CMD_LOG_READ_POINTER;
+            ReadPointerLoc = -1;
+        }
+
+
+        public override bool ProcessCmd()
+        {
+
+            ReadPointerLoc = -1;
+
+            if (!base.ProcessCmd())
+            {
+                return false;
+            }
+
+            int cmdrtn = CheckDataAndReturnStartPos(CONSTANTS.CMD_LOG_READ_POINTER[1]);
+            if (cmdrtn < 0)
+            {
+                LastCmdFailed = true;
+                return false;
+            }
+
+            int pos = cmdrtn;
+            // The four-byte little-endian pointer is read at offsets 5 to 8 without a length
+            // check, so a short reply throws.
+            this.ReadPointerLoc = rawRcvData[pos + 5] + (rawRcvData[pos + 6] << 8) + (rawRcvData[pos + 7] << 16) + (rawRcvData[pos + 8] << 24);
+
+            return true;
+        }
+
+
+    }
+}
