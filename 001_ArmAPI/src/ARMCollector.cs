@@ -496,8 +496,8 @@ namespace ArmAPI
 
             SendUpdateConfigFileCompleted(conffile);
 
-            int curr = currentARM.GetLogWritePointer();
-            int hist = currentARM.GetReadPointer();
+            bool curr = currentARM.GetLogWritePointer();
+            bool hist = currentARM.GetReadPointer();
 
             // History is fetched only after the log succeeds; a failed log ends the thread without
             // trying history.

@@ -3,6 +3,7 @@ using MigraDoc.DocumentObjectModel;
 using MigraDoc.DocumentObjectModel.Tables;
 using OxyPlot;
 using PdfSharp.Drawing;
+using VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment;
 
 namespace ARMReporting
 {
@@ -54,7 +55,7 @@ namespace ARMReporting
         public string Watermark { get; set; }
         public int WatermarkFontSize { get; set; }
         public string WatermarkFontName { get; set; }
-        public XFontStyle WatermarkFontStyle { get; set; }
+        public XFontStyleEx WatermarkFontStyle { get; set; }
         public int DocumentVersion { get; set; }
 
         public XColor WatermarkPenColor { get; set; }
@@ -252,7 +253,7 @@ namespace ARMReporting
             WatermarkFontName = "Poppins";
             // 80 is large next to the 7 to 10 sizes used for body, table and footer text.
             WatermarkFontSize = 80;
-            WatermarkFontStyle = XFontStyle.BoldItalic;
+            WatermarkFontStyle = XFontStyleEx.BoldItalic;
             // An alpha of 50 out of 255 makes the watermark outline about 20% opaque (50 / 255 ≈
             // 0.196). The fill below uses the same alpha.
             WatermarkPenColor = XColor.FromArgb(50, 75, 0, 130);

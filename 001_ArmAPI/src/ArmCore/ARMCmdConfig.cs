@@ -105,7 +105,7 @@ namespace ArmAPI.ArmCore
             }
             else
             {
-                if(cfgID == (int)ConfigCTAG.DEVICE_NAME)
+                if(cfgID == (int)ConfigCTAG.CTAG_UNIT_NAME)
                 {
                     DeviceName = cfgMgr.DeviceName;
                 }

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.IO.Ports;
 using System.Threading;
-using ArmAPI.ArmCore.Communication;
+using Communication;
 using ARMCommonUtils;
 
 namespace ArmAPI.ArmCore

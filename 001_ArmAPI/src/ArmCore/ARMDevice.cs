@@ -6,7 +6,7 @@ using System.Diagnostics;
 using System.Threading;
 
 using ArmAPI.ArmCore;
-using ArmAPI.ArmCore.Communication;
+using Communication;
 using ARMCommonUtils;
 using System.IO;
 using ARMCommonUtils.Configuration;

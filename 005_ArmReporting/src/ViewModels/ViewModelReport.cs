@@ -87,7 +87,7 @@ namespace ArmReporting.ViewModels
         public string Watermark { get; set; }
         public int WatermarkFontSize { get; set; }
         public string WatermarkFontName { get; set; }
-        public XFontStyle WatermarkFontStyle { get; set; }
+        public XFontStyleEx WatermarkFontStyle { get; set; }
         public XColor WatermarkPenColor { get; set; }
         public int WatermarkPenWidth { get; set; }
         public XColor WatermarkBrushColor { get; set; }
@@ -492,7 +492,7 @@ namespace ArmReporting.ViewModels
                 xGraphPath.AddString(
                     "DRAFT · DRAFT · DRAFT",
                     font.FontFamily,
-                    XFontStyle.BoldItalic,
+                    XFontStyleEx.BoldItalic,
                     80,
                     new XPoint(
                         (oPage.Width - size.Width) / 2,
