@@ -13,7 +13,6 @@ using ArmAPI.ArmCore;
 using ARMFormsCtlLibrary;
 using ARMCommonUtils;
 using System.Drawing.Drawing2D;
-using ArmAPI.CollectEngine.BTEngine;
 
 namespace ARMFormsCtlLibrary
 {
