@@ -231,7 +231,7 @@ namespace ArmReporting
         }
 
         /// <summary>
-        /// Returns null when no log is loaded and an empty list otherwise.
+        /// Returns null when no log is loaded, otherwise the log's errors that need service.
         /// </summary>
         public List<DeviceError> CheckErrorsForService()
         {
@@ -240,7 +240,7 @@ namespace ArmReporting
                 return null;
             }
 
-            List<DeviceError> returnlist = new List<DeviceError>();
+            List<DeviceError> returnlist = datacollLogData.dataCollection.SelectMany(d => d.errors).Where(err => err.requiresService).ToList();
 
             return returnlist;
         }

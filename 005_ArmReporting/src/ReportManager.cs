@@ -139,13 +139,13 @@ namespace ArmReporting
 
             // Reports and logs live in parallel folder trees under each root, one subfolder per
             // serial number.
-            string subdir = "ACC\\Reports";
+            string subdir = Path.Combine("ACC", "Reports");
             string filesearch = "*.pdf";
             List<string> serList = ReportSerialNumbers;
 
             if (reports == false) //load only logs
             {
-                subdir = "ACC\\Logs";
+                subdir = Path.Combine("ACC", "Logs");
                 filesearch = "*.rmc";
                 serList = LogSerialNumbers;
             }
@@ -226,7 +226,7 @@ namespace ArmReporting
             creationdate = DateTime.MinValue;
 
             //check if this is a full path instead of a filename
-            if (filename.Contains("\\"))
+            if (filename.IndexOfAny(new[] { '\\', Path.DirectorySeparatorChar }) >= 0)
             {
                 creationdate = File.GetCreationTime(filename);
                 filename = Path.GetFileName(filename);

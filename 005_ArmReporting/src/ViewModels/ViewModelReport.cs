@@ -364,6 +364,9 @@ namespace ArmReporting.ViewModels
             // report ID is given.
             string reportFileBasename = eventStartDate.ToString("yyyy-MM-ddTHHmmss");
 
+            // PDFsharp resolves no platform font off Windows; its failsafe resolver stands in there.
+            if (Environment.OSVersion.Platform != PlatformID.Win32NT && PdfSharp.Fonts.GlobalFontSettings.FontResolver == null)
+                PdfSharp.Fonts.GlobalFontSettings.FontResolver = new PdfSharp.Snippets.Font.FailsafeFontResolver();
             //..Instantiate MigraDoc document
             document = CreateDocument();
 
@@ -391,12 +394,12 @@ namespace ArmReporting.ViewModels
             //..Create the report output directories and save the report
             try
             {
-                string outputFilename = viewRptParams.ReportDirectory + @"\" + armSerialNumber + @"\" + fileTail;
+                string outputFilename = Path.Combine(viewRptParams.ReportDirectory, armSerialNumber, fileTail);
                 if (!Directory.Exists(viewRptParams.ReportDirectory))
                 {
                     Directory.CreateDirectory(viewRptParams.ReportDirectory);
                 }
-                string reportDirectory = viewRptParams.ReportDirectory + @"\" + armSerialNumber;
+                string reportDirectory = Path.Combine(viewRptParams.ReportDirectory, armSerialNumber);
                 if (!Directory.Exists(reportDirectory))
                 {
                     Directory.CreateDirectory(reportDirectory);
@@ -544,10 +547,10 @@ namespace ArmReporting.ViewModels
             section.PageSetup.PageFormat = PageFormat.Letter;
             section.PageSetup.Orientation = Orientation.Landscape;
 
-            document.DefaultPageSetup.HeaderDistance = Unit.FromPoint(DocHeaderDistance);
-            document.DefaultPageSetup.FooterDistance = Unit.FromPoint(DocFooterDistance);
-
+            // MigraDoc 6 freezes DefaultPageSetup, so the distances go on the added section's setup.
             section = document.AddSection();
+            section.PageSetup.HeaderDistance = Unit.FromPoint(DocHeaderDistance);
+            section.PageSetup.FooterDistance = Unit.FromPoint(DocFooterDistance);
 
             section.PageSetup.PageFormat = PageFormat.Letter;
             section.PageSetup.Orientation = Orientation.Landscape;
