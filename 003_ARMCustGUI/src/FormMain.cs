@@ -6,7 +6,7 @@ namespace ARMCustGUI {
 	/// Main window: the extract panel on the left, the events and reports panels in the middle
 	/// and the report viewer on the right.
 	/// </summary>
-	public class FormMain : Form {
+	public partial class FormMain : Form {
 		ARMAppConfig config;
 		SplitContainer splitMain = new SplitContainer { Dock = DockStyle.Fill };
 		SplitContainer splitViewer = new SplitContainer { Dock = DockStyle.Fill };
@@ -29,6 +29,7 @@ namespace ARMCustGUI {
 					WorkingDirectory = @"c:\acc"
 				};
 			}
+			InitEventsAndReports();
 		}
 
 		protected override void OnLoad(EventArgs e) {
@@ -42,6 +43,7 @@ namespace ARMCustGUI {
 			config.SplitterMainDistance = splitMain.SplitterDistance;
 			config.SplitterEventsDistance = splitEvents.SplitterDistance;
 			config.SplitterViewerDistance = splitViewer.SplitterDistance;
+			SaveEventsAndReports();
 			ARMAppConfigFile.SaveConfig(config);
 			base.OnFormClosing(e);
 		}
