@@ -28,6 +28,7 @@ namespace ArmAPI.ArmCore
             // host order, which is little-endian on Windows.
             byte[] datetimecmd = BitConverter.GetBytes((int)dt.Subtract(unitBaseTime).TotalSeconds);
             this.command = oCRC.AppendBytes(CONSTANTS.CMD_SET_UNIT_DATETIME, datetimecmd);
+            this.isGetCmd = false;
         }
 
         public void PrepGetDateTime()
