@@ -1,0 +1,280 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using ArmAPI;
+using ArmAPI.ArmCore;
+using ArmAPI.CollectEngine;
+using Xunit;
+
+namespace ARM.Tests
+{
+    /// <summary>
+    /// The collector's jobs against stand-in units (stubs/rmu-unit.sh) on pseudo-terminals.
+    /// </summary>
+    [Collection("serial lines")]
+    public class CollectorTests
+    {
+        static string TempDir()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "armtest-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            return dir;
+        }
+
+        static string Bytes(string dir, string name, int size)
+        {
+            var data = new byte[size];
+            new Random(size).NextBytes(data);
+            string file = Path.Combine(dir, name);
+            File.WriteAllBytes(file, data);
+            return file;
+        }
+
+        /// <summary>Starts collecting and waits until the collector has connected a unit by itself.</summary>
+        static ARMCollector Collect(string workdir, out ARMConnectionInfo info)
+        {
+            var collector = new ARMCollector { WorkingDirectory = workdir };
+            var connected = new ManualResetEvent(false);
+            ARMConnectionInfo got = null;
+            collector.OnUpdateDeviceConnected += i => { got = i; connected.Set(); };
+            Assert.True(collector.StartCollection());
+            Assert.True(connected.WaitOne(30000), "no unit connected");
+            info = got;
+            return collector;
+        }
+
+        [Fact]
+        public void UsbAndBluetoothUnitsAreFoundAndTheFirstConnected()
+        {
+            using (new StandInUnit("usb", "COM41"))
+            using (new StandInUnit("bt", "COM42", "--serial", "5054321"))
+            {
+                var collector = Collect(TempDir(), out var info);
+                try
+                {
+                    Assert.Equal("COM41", info.COMPort);
+                    Assert.Equal(576000, info.BaudRate);
+                    Assert.True(collector.IsConnected);
+                    var bt = collector.Connections.Single(c => c.IsBluetooth);
+                    Assert.Equal("COM42", bt.COMPort);
+                    Assert.Equal("5054321", bt.SerialNumber);
+                    Assert.Equal("0080E1000042", bt.BTIdentification);
+
+                    Assert.True(collector.ConnectToDevice("COM42"));
+                    Assert.Equal(115200, bt.BaudRate);
+                    Assert.Equal("5054321", collector.Device.ArmSerialNumber);
+                }
+                finally
+                {
+                    collector.StopCollection();
+                }
+            }
+        }
+
+        [Fact]
+        public void TheConnectedUnitsInformationIsRead()
+        {
+            using (new StandInUnit("usb", "COM43", "--name", "Ambulance_3"))
+            {
+                var collector = Collect(TempDir(), out var info);
+                try
+                {
+                    var d = collector.Device;
+                    Assert.Equal("5012345", info.SerialNumber);
+                    Assert.Equal("1.23", d.UnitSoftwareVersion);
+                    Assert.Equal("1.04", d.UnitBootloaderVersion);
+                    Assert.Equal(87, d.BatteryCharge);
+                    Assert.Equal(4711, d.BatterySerialNumber);
+                    Assert.Equal("2029/06", d.BatteryExpiration);
+                    Assert.Equal(1200000, d.MotorStrokesLimit);
+                    Assert.Equal(12345, d.MotorTally);
+                    Assert.Equal(100, d.CompressionsPerMinute);
+                    Assert.Equal("Ambulance_3", d.DeviceName);
+                    Assert.True(Math.Abs((DateTime.Parse(d.UnitTime) - DateTime.Now).TotalSeconds) < 5);
+                }
+                finally
+                {
+                    collector.StopCollection();
+                }
+            }
+        }
+
+        [Fact]
+        public void ADownloadWritesTheThreeFilesAndRecordsThemInTheRmc()
+        {
+            string mem = TempDir(), work = TempDir();
+            string rml = Bytes(mem, "u.rml", 3000), rmh = Bytes(mem, "u.rmh", 700);
+            using (new StandInUnit("usb", "COM44", "--rml", rml, "--rmh", rmh))
+            {
+                var collector = Collect(work, out var info);
+                try
+                {
+                    var done = new ManualResetEvent(false);
+                    string rmhDone = null;
+                    collector.OnUpdateHistoryFileCompleted += f => { rmhDone = f; done.Set(); };
+                    Assert.True(collector.RetrieveData());
+                    Assert.True(done.WaitOne(30000));
+
+                    string dir = Path.Combine(work, "ACC", "Logs", "5012345");
+                    string rmc = Directory.GetFiles(dir, "*.rmc").Single();
+                    string text = File.ReadAllText(rmc);
+                    foreach (var (ext, source) in new[] { (".rml", rml), (".rmh", rmh) })
+                    {
+                        string file = Path.ChangeExtension(rmc, ext);
+                        byte[] got = File.ReadAllBytes(file);
+                        Assert.Equal(File.ReadAllBytes(source), got);
+                        byte[] crc = new CRC().CRC16(got);
+                        Assert.Contains("File_name=" + file + Environment.NewLine + "File_size=" + got.Length +
+                            Environment.NewLine + "File_CRC=" + (crc[0] + (crc[1] << 8)), text);
+                    }
+                    Assert.Equal(Path.ChangeExtension(rmc, ".rmh"), rmhDone);
+                    Assert.Contains("Config_30=" + BitConverter.ToString(System.Text.Encoding.ASCII.GetBytes("RMU Station 1")).Replace("-", " "), text);
+                }
+                finally
+                {
+                    collector.StopCollection();
+                }
+            }
+        }
+
+        [Fact]
+        public void ACancelledDownloadLeavesTheAbortNote()
+        {
+            string mem = TempDir(), work = TempDir();
+            using (new StandInUnit("usb", "COM45", "--rml", Bytes(mem, "u.rml", 200000)))
+            {
+                var collector = Collect(work, out var info);
+                try
+                {
+                    var progress = new ManualResetEvent(false);
+                    var logDone = new ManualResetEvent(false);
+                    collector.OnUpdateFileProgress += p => { if (p > 0) progress.Set(); };
+                    collector.OnUpdateLogFileCompleted += f => logDone.Set();
+                    Assert.True(collector.RetrieveData());
+                    Assert.True(progress.WaitOne(30000));
+                    Assert.True(collector.CancelDataRetrieval());
+                    Assert.True(logDone.WaitOne(10000));
+
+                    string rmc = Directory.GetFiles(Path.Combine(work, "ACC", "Logs", "5012345"), "*.rmc").Single();
+                    Assert.Contains("[Log]" + Environment.NewLine + "USER ABORTED OPERATIONS!", File.ReadAllText(rmc));
+                    Assert.False(collector.LogCollected);
+                }
+                finally
+                {
+                    collector.StopCollection();
+                }
+            }
+        }
+
+        [Fact]
+        public void ANewNameAndClockAreReadBackFromTheUnit()
+        {
+            using (new StandInUnit("usb", "COM46"))
+            {
+                var collector = Collect(TempDir(), out var info);
+                try
+                {
+                    var d = collector.Device;
+                    Assert.True(d.SetDeviceName("Rescue 12"));
+                    Assert.True(d.SetDateTime(new DateTime(2031, 2, 3, 4, 5, 6)));
+                    Assert.True(d.GetConfig(30, out string name));
+                    Assert.Equal("Config_30=52 65 73 63 75 65 20 31 32", name);
+                    Assert.True(d.GetDateTime(out string time));
+                    Assert.StartsWith("2031-02-03 04:05:0", time);
+                }
+                finally
+                {
+                    collector.StopCollection();
+                }
+            }
+        }
+
+        [Fact]
+        public void AUnitThatStopsIsReportedDisconnected()
+        {
+            var unit = new StandInUnit("usb", "COM47");
+            ARMCollector collector = null;
+            try
+            {
+                collector = Collect(TempDir(), out var info);
+                var gone = new ManualResetEvent(false);
+                collector.OnUpdateDeviceDisconnected += () => gone.Set();
+                unit.Dispose();
+                Assert.True(gone.WaitOne(20000));
+                Assert.False(collector.IsConnected);
+            }
+            finally
+            {
+                collector?.StopCollection();
+                unit.Dispose();
+            }
+        }
+    }
+
+    /// <summary>The reply rules the jobs rest on, with the unit's end played by the test.</summary>
+    [Collection("serial lines")]
+    public class ProtocolTests
+    {
+        static byte[] Reply(params byte[] frame)
+        {
+            return new byte[] { 0x06 }.Concat(frame).Concat(new CRC().CRC16(frame)).ToArray();
+        }
+
+        static ARMDevice Open(ScriptedLine line)
+        {
+            var device = new ARMDevice();
+            Assert.True(device.InitSerial(line.Port, 19200));
+            return device;
+        }
+
+        [Fact]
+        public void AReplyWithABadCrcIsRefused()
+        {
+            using (var line = new ScriptedLine("COM48"))
+            {
+                var device = Open(line);
+                byte[] good = Reply(0x21, 0x28, 0x03, 0x00, 0x07, 0x17, 0x04);
+                line.AnswerNext(good);
+                Assert.True(device.GetSoftwareVersion(out string version));
+                Assert.Equal("1.23", version);
+                good[good.Length - 1] ^= 0xFF;
+                line.AnswerNext(good);
+                Assert.False(device.GetSoftwareVersion(out version));
+                device.ClosePort();
+            }
+        }
+
+        [Fact]
+        public void APingReplyMayCarryTheSerialNumber()
+        {
+            using (var line = new ScriptedLine("COM48"))
+            {
+                var device = Open(line);
+                line.AnswerNext(0x06, 0x21, 0x00, 0x00, 0x00, 0x3A, 0xC5);
+                Assert.True(device.Ping());
+                Assert.Equal("", device.ArmSerialNumber);
+                line.AnswerNext(Reply(0x21, 0x00, 0x04, 0x00, 0x79, 0x7B, 0x4C, 0x00));
+                Assert.True(device.Ping());
+                Assert.Equal("5012345", device.ArmSerialNumber);
+                device.ClosePort();
+            }
+        }
+
+        [Fact]
+        public void SessionStatusRepliesGiveAvailableConnectedOrBusy()
+        {
+            using (var line = new ScriptedLine("COM48"))
+            {
+                var device = Open(line);
+                foreach (byte status in new byte[] { 0, 1, 2 })
+                {
+                    line.AnswerNext(Reply(0x21, 0x30, 0x01, 0x00, status));
+                    Assert.True(device.InSession());
+                    Assert.Equal(status, device.SessionStatus);
+                }
+                device.ClosePort();
+            }
+        }
+    }
+}
