@@ -1177,7 +1177,8 @@ namespace ArmReporting.ViewModels
             // The translation table is read from a fixed path for every report. This call is
             // outside the constructor's try, so a missing or unreadable file throws out of the
             // constructor and no PDF is saved.
-            string dr = File.ReadAllText(@"C:\acc\config\ReportXlate.json");
+            // Same case as the settings folder: Mono keeps c:\ACC\Config and C:\acc\config apart.
+            string dr = File.ReadAllText(@"c:\ACC\Config\ReportXlate.json");
             ARMReporting.Helpers.ARMReportDictionary dictTran = new();
             dictTran.LoadInformation(dr);
 

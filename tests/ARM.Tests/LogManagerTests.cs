@@ -1,0 +1,121 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using ArmReporting;
+using Xunit;
+
+namespace ARM.Tests
+{
+    /// <summary>
+    /// A working folder per test holding the sample unit's files in ACC/Logs/&lt;serial&gt;, as a
+    /// download leaves them.
+    /// </summary>
+    static class SampleUnit
+    {
+        public const string Serial = "500104217";
+        public const string Name = Serial + "_20261203_141500";
+
+        public static string MakeWorkingDir(string test)
+        {
+            // EventSummary looks for earlier reports in c:\ACC\Reports, below the current folder under Mono.
+            Directory.CreateDirectory("c:/ACC/Reports");
+            string work = Path.Combine(Path.GetTempPath(), "arm-" + test + "-" + Guid.NewGuid().ToString("N"));
+            string logs = Path.Combine(work, "ACC", "Logs", Serial);
+            Directory.CreateDirectory(logs);
+            foreach (string f in Directory.GetFiles("Data"))
+                File.Copy(f, Path.Combine(logs, Path.GetFileName(f)));
+            return work;
+        }
+
+        public static string Rmc(string work) => Path.Combine(work, "ACC", "Logs", Serial, Name + ".rmc");
+
+        public static ReportManager Reports(string work)
+        {
+            var rm = new ReportManager();
+            rm.Initialize("ReportXlate.json", new List<string> { work });
+            return rm;
+        }
+    }
+
+    public class LogManagerTests
+    {
+        static readonly DateTime ErrorDay = new DateTime(2026, 11, 28, 9, 10, 0);
+        static readonly DateTime RescueDay = new DateTime(2026, 12, 2, 14, 3, 0);
+
+        [Fact]
+        public void EventsOfASerialAreListedWithRescueAndErrorFlags()
+        {
+            string work = SampleUnit.MakeWorkingDir("events");
+            var rm = SampleUnit.Reports(work);
+            Assert.Equal(new[] { SampleUnit.Serial }, rm.LogSerialNumbers);
+
+            var lm = new LogManager { LogFiles = rm.CurrentDataFiles };
+            var events = lm.GetEvents(SampleUnit.Serial, true);
+            Assert.Equal(new[] { ErrorDay, RescueDay }, events.Select(e => e.EventDate));
+            Assert.True(events[0].HasError && !events[0].HasRescueEvent);
+            Assert.True(events[1].HasRescueEvent && !events[1].HasError);
+
+            // One row per day, newest first, for a single file shown on its own.
+            Assert.True(lm.LoadAllFiles(SampleUnit.Rmc(work)));
+            var days = lm.GetEventHeaderInfo();
+            Assert.Equal(new[] { RescueDay, ErrorDay }, days.Select(d => d.EventDate));
+            Assert.Equal(SampleUnit.Serial, days[0].SerialNumber);
+            Assert.Equal(220, days[0].CompressionsCount);
+        }
+
+        [Fact]
+        public void SummaryXmlIsWrittenOnceAndReused()
+        {
+            string work = SampleUnit.MakeWorkingDir("summary");
+            string rmc = SampleUnit.Rmc(work);
+            string summary = rmc.Replace(".rmc", "_Summary.xml");
+            new LogManager { LogFiles = new List<string> { rmc } }.GetEvents(SampleUnit.Serial);
+            Assert.True(File.Exists(summary));
+            string written = File.ReadAllText(summary);
+
+            // Without the log and history files the events can only come from the summary.
+            File.Delete(rmc.Replace(".rmc", ".rml"));
+            File.Delete(rmc.Replace(".rmc", ".rmh"));
+            var events = new LogManager { LogFiles = new List<string> { rmc } }.GetEvents(SampleUnit.Serial);
+            Assert.Equal(new[] { ErrorDay, RescueDay }, events.Select(e => e.EventDate));
+            Assert.True(events[1].HasRescueEvent);
+            Assert.Equal(written, File.ReadAllText(summary));
+        }
+
+        [Fact]
+        public void ErrorsNeedingServiceAreFound()
+        {
+            var lm = new LogManager();
+            Assert.Null(lm.CheckErrorsForService());
+            Assert.True(lm.LoadAllFiles(Path.GetFullPath(Path.Combine("Data", SampleUnit.Name + ".rmc"))));
+
+            // The low battery warning of the same event needs no service.
+            var err = Assert.Single(lm.CheckErrorsForService());
+            Assert.Equal("MOTOR OVERCURRENT", err.error);
+            Assert.True(err.requiresService);
+            Assert.Equal(new DateTime(2026, 11, 28, 9, 10, 19), err.timestamp);
+        }
+
+        [Fact]
+        public void SameEventInTwoFilesKeepsTheEarlierFile()
+        {
+            string work = SampleUnit.MakeWorkingDir("twofiles");
+            string earlier = SampleUnit.Rmc(work);
+            string later = earlier.Replace("20261203_141500", "20261204_090000");
+            foreach (string ext in new[] { ".rmc", ".rml", ".rmh" })
+                File.Copy(earlier.Replace(".rmc", ext), later.Replace(".rmc", ext));
+            // Mono reports a file's last write time as its creation time.
+            foreach (var f in new[] { (earlier, new DateTime(2026, 12, 3)), (later, new DateTime(2026, 12, 4)) })
+            {
+                File.SetCreationTime(f.Item1, f.Item2);
+                File.SetLastWriteTime(f.Item1, f.Item2);
+            }
+
+            var lm = new LogManager { LogFiles = new List<string> { later, earlier } };
+            var events = lm.GetEvents(SampleUnit.Serial);
+            Assert.Equal(2, events.Count);
+            Assert.All(events, e => Assert.Equal(earlier, e.ConfigFilename));
+        }
+    }
+}
