@@ -41,7 +41,7 @@ for _ in $(seq 100); do [ -e "$folder/$com" ] && [ -e "$run/unit" ] && break; sl
 
 bt=()
 if [ "$kind" = bt ]; then
-  bt=(--bt "${BT_ADDRESS:-$(printf '0080E1%06X' "${com//[!0-9]/}")}")
+  bt=(--bt "${BT_ADDRESS:-$(printf '0080E1%06d' "${com//[!0-9]/}")}")
 fi
 env -u LD_PRELOAD mono "$exe" --line "$run/unit" --host "$folder/$com" --com "$com" "${bt[@]}" "$@" &
 unit_pid=$!

@@ -468,7 +468,7 @@ namespace ArmAPI
 
             // The fixed path is combined under the working directory, so the default gives
             // c:\acc\logs\ACC\Logs\serial.
-            string dir = Path.Combine(WorkingDirectory, "ACC\\Logs\\" + serial);
+            string dir = Path.Combine(WorkingDirectory, "ACC", "Logs", serial);
             if(!Directory.Exists(dir))
             {
                 try

@@ -174,13 +174,13 @@ namespace RmuUnit
                     Config[p[0]] = p.Skip(1).Take(p.Length - 3).ToArray();
                     return Frame(SET, 0x02, p[0]);
 
-                case 0x05: // clock: seconds since 2000-01-01, little-endian
+                case 0x05: // clock, read or set: the clock in seconds since 2000-01-01, little-endian
                     if (prefix == QUERY)
                         return Frame(SET, 0x05, BitConverter.GetBytes((int)(Clock - UnitBase).TotalSeconds));
                     if (p.Length != 4)
                         return Fail(0x05, 0x01);
                     ClockOffset = UnitBase.AddSeconds(BitConverter.ToInt32(p, 0)) - DateTime.Now;
-                    return Frame(SET, 0x05);
+                    return Frame(SET, 0x05, BitConverter.GetBytes((int)(Clock - UnitBase).TotalSeconds));
 
                 case 0x0B: // history retrieval start (1) / end (0)
                 case 0x0C: // log retrieval start (1) / end (0)

@@ -5,6 +5,7 @@ using System.Threading;
 using ArmAPI;
 using ArmAPI.ArmCore;
 using ArmAPI.CollectEngine;
+using ArmReporting;
 using Xunit;
 
 namespace ARM.Tests
@@ -101,11 +102,11 @@ namespace ARM.Tests
         }
 
         [Fact]
-        public void ADownloadWritesTheThreeFilesAndRecordsThemInTheRmc()
+        public void ADownloadWritesTheThreeFilesThatLogManagerLoads()
         {
-            string mem = TempDir(), work = TempDir();
-            string rml = Bytes(mem, "u.rml", 3000), rmh = Bytes(mem, "u.rmh", 700);
-            using (new StandInUnit("usb", "COM44", "--rml", rml, "--rmh", rmh))
+            string work = TempDir();
+            string sample = Path.GetFullPath(Path.Combine("Data", SampleUnit.Name));
+            using (new StandInUnit("usb", "COM44", "--rmc", sample + ".rmc", "--rml", sample + ".rml", "--rmh", sample + ".rmh"))
             {
                 var collector = Collect(work, out var info);
                 try
@@ -116,20 +117,23 @@ namespace ARM.Tests
                     Assert.True(collector.RetrieveData());
                     Assert.True(done.WaitOne(30000));
 
-                    string dir = Path.Combine(work, "ACC", "Logs", "5012345");
-                    string rmc = Directory.GetFiles(dir, "*.rmc").Single();
+                    string rmc = Directory.GetFiles(Path.Combine(work, "ACC", "Logs", SampleUnit.Serial), "*.rmc").Single();
+                    Assert.Equal(Path.ChangeExtension(rmc, ".rmh"), rmhDone);
                     string text = File.ReadAllText(rmc);
-                    foreach (var (ext, source) in new[] { (".rml", rml), (".rmh", rmh) })
+                    foreach (string ext in new[] { ".rml", ".rmh" })
                     {
                         string file = Path.ChangeExtension(rmc, ext);
                         byte[] got = File.ReadAllBytes(file);
-                        Assert.Equal(File.ReadAllBytes(source), got);
+                        Assert.Equal(File.ReadAllBytes(sample + ext), got);
                         byte[] crc = new CRC().CRC16(got);
                         Assert.Contains("File_name=" + file + Environment.NewLine + "File_size=" + got.Length +
                             Environment.NewLine + "File_CRC=" + (crc[0] + (crc[1] << 8)), text);
                     }
-                    Assert.Equal(Path.ChangeExtension(rmc, ".rmh"), rmhDone);
-                    Assert.Contains("Config_30=" + BitConverter.ToString(System.Text.Encoding.ASCII.GetBytes("RMU Station 1")).Replace("-", " "), text);
+
+                    var lm = new LogManager();
+                    Assert.True(lm.LoadAllFiles(rmc));
+                    Assert.Equal(new[] { new DateTime(2026, 12, 2, 14, 3, 0), new DateTime(2026, 11, 28, 9, 10, 0) },
+                        lm.GetEventHeaderInfo().Select(d => d.EventDate));
                 }
                 finally
                 {
@@ -248,7 +252,7 @@ namespace ARM.Tests
         [Fact]
         public void APingReplyMayCarryTheSerialNumber()
         {
-            using (var line = new ScriptedLine("COM48"))
+            using (var line = new ScriptedLine("COM49"))
             {
                 var device = Open(line);
                 line.AnswerNext(0x06, 0x21, 0x00, 0x00, 0x00, 0x3A, 0xC5);
@@ -264,7 +268,7 @@ namespace ARM.Tests
         [Fact]
         public void SessionStatusRepliesGiveAvailableConnectedOrBusy()
         {
-            using (var line = new ScriptedLine("COM48"))
+            using (var line = new ScriptedLine("COM50"))
             {
                 var device = Open(line);
                 foreach (byte status in new byte[] { 0, 1, 2 })

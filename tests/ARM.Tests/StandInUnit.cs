@@ -83,7 +83,15 @@ namespace ARM.Tests
             for (int i = 0; i < 100 && !(File.Exists(port) && File.Exists(unit)); i++)
                 Thread.Sleep(50);
             unitEnd = new SerialPort(unit, 19200);
-            unitEnd.Open();
+            try
+            {
+                unitEnd.Open();
+            }
+            catch
+            {
+                socat.Kill();
+                throw;
+            }
         }
 
         /// <summary>On the next bytes from the program, sends this reply.</summary>
