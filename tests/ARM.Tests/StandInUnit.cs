@@ -56,6 +56,12 @@ namespace ARM.Tests
                 throw new InvalidOperationException("stand-in unit did not start on " + port);
         }
 
+        /// <summary>Sends SIGTERM, so that socat removes its links and the script its entry.</summary>
+        public static void Stop(int pid)
+        {
+            kill(pid, 15);
+        }
+
         public void Dispose()
         {
             if (!process.HasExited)
@@ -89,7 +95,7 @@ namespace ARM.Tests
             }
             catch
             {
-                socat.Kill();
+                StandInUnit.Stop(socat.Id);
                 throw;
             }
         }
@@ -110,7 +116,7 @@ namespace ARM.Tests
         public void Dispose()
         {
             unitEnd.Close();
-            socat.Kill();
+            StandInUnit.Stop(socat.Id);
             socat.WaitForExit(2000);
         }
     }
