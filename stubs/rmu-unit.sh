@@ -10,7 +10,7 @@
 # BT_ADDRESS), paired. The registry folder is RMU_PNP_DIR (default <temp>/rmu-pnp). The program
 # opens the line only with the preload library beside the unit: LD_PRELOAD=.../libptyserial.so.
 set -euo pipefail
-[ $# -ge 2 ] || { sed -n '5p' "$0" >&2; exit 2; }
+[ $# -ge 2 ] || { grep -m1 '^#   stubs/rmu-unit.sh' "$0" >&2; exit 2; }
 kind=$1 com=$2
 shift 2
 folder=.

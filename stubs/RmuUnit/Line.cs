@@ -11,7 +11,7 @@ namespace RmuUnit
         [DllImport("libc", SetLastError = true)] static extern int close(int fd);
         [DllImport("libc", SetLastError = true)] static extern IntPtr read(int fd, byte[] buf, IntPtr count);
         [DllImport("libc", SetLastError = true)] static extern IntPtr write(int fd, byte[] buf, IntPtr count);
-        [DllImport("libc", SetLastError = true)] static extern int poll(PollFd[] fds, uint nfds, int timeout);
+        [DllImport("libc", SetLastError = true)] static extern int poll(PollFd[] fds, UIntPtr nfds, int timeout);
         [DllImport("libc", SetLastError = true)] static extern int tcgetattr(int fd, byte[] termios);
         [DllImport("libc")] static extern uint cfgetospeed(byte[] termios);
 
@@ -38,7 +38,7 @@ namespace RmuUnit
         public byte[] Read(int timeoutms)
         {
             PollFd[] fds = { new PollFd { fd = fd, events = 1 } };
-            if (poll(fds, 1, timeoutms) <= 0 || (fds[0].revents & 1) == 0)
+            if (poll(fds, (UIntPtr)1, timeoutms) <= 0 || (fds[0].revents & 1) == 0)
                 return new byte[0];
             byte[] buf = new byte[4096];
             long n = (long)read(fd, buf, (IntPtr)buf.Length);

@@ -18,7 +18,8 @@ namespace ARM.Tests
     {
         static string TempDir()
         {
-            string dir = Path.Combine(Path.GetTempPath(), "armtest-" + Guid.NewGuid().ToString("N"));
+            // Inside the units' registry folder, which goes when the tests end.
+            string dir = Path.Combine(StandInUnit.Registry, Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
             return dir;
         }

@@ -4,6 +4,7 @@ using System.IO;
 using System.IO.Ports;
 using System.Runtime.InteropServices;
 using System.Threading;
+using Xunit;
 
 namespace ARM.Tests
 {
@@ -23,6 +24,7 @@ namespace ARM.Tests
         {
             // The WMI and radio stand-ins in this process read the same registry as the units.
             Environment.SetEnvironmentVariable("RMU_PNP_DIR", Registry);
+            Directory.CreateDirectory(Registry);
         }
 
         public static string Root
@@ -68,6 +70,20 @@ namespace ARM.Tests
             {
                 kill(-process.Id, 15);
                 process.WaitForExit(5000);
+            }
+        }
+    }
+
+    /// <summary>The tests on serial lines run one at a time; their registry folder goes at the end.</summary>
+    [CollectionDefinition("serial lines")]
+    public class SerialLines : ICollectionFixture<SerialLines.Registry>
+    {
+        public sealed class Registry : IDisposable
+        {
+            public void Dispose()
+            {
+                if (Directory.Exists(StandInUnit.Registry))
+                    Directory.Delete(StandInUnit.Registry, true);
             }
         }
     }
