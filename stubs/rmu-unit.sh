@@ -8,7 +8,8 @@
 # A USB unit is listed by the System.Management stand-in as "RMU-1000 (COMn)"; a Bluetooth unit
 # is known to the radio stand-in as "RMU Data <serial>" with an address made from COMn (or
 # BT_ADDRESS), paired. The registry folder is RMU_PNP_DIR (default <temp>/rmu-pnp). The program
-# opens the line only with the preload library beside the unit: LD_PRELOAD=.../libptyserial.so.
+# opens the line only with the serial-driver stand-in preloaded:
+# LD_PRELOAD=<repo>/stubs/RmuUnit/bin/Debug/net48/libptyserial.so (made by the build).
 set -euo pipefail
 [ $# -ge 2 ] || { grep -m1 '^#   stubs/rmu-unit.sh' "$0" >&2; exit 2; }
 kind=$1 com=$2

@@ -30,6 +30,7 @@ namespace RmuUnit
 
         public bool InSession, MaintMode, Streaming = true;
         public int Speed = 19200;
+        private int pendingSpeed;
         private byte[] retrieving;
         private int retrievePos;
 
@@ -135,8 +136,6 @@ namespace RmuUnit
             }
             return output.ToArray();
         }
-
-        private int pendingSpeed;
 
         /// <summary>Called once a reply has gone out: a speed change is taken now.</summary>
         public void Sent()
