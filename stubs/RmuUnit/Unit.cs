@@ -30,6 +30,7 @@ namespace RmuUnit
 
         public bool InSession, MaintMode, Streaming = true;
         public int Speed = 19200;
+        private int pendingSpeed;
         private byte[] retrieving;
         private int retrievePos;
 
@@ -136,8 +137,6 @@ namespace RmuUnit
             return output.ToArray();
         }
 
-        private int pendingSpeed;
-
         /// <summary>Called once a reply has gone out: a speed change is taken now.</summary>
         public void Sent()
         {
@@ -174,13 +173,13 @@ namespace RmuUnit
                     Config[p[0]] = p.Skip(1).Take(p.Length - 3).ToArray();
                     return Frame(SET, 0x02, p[0]);
 
-                case 0x05: // clock: seconds since 2000-01-01, little-endian
+                case 0x05: // clock, read or set: the clock in seconds since 2000-01-01, little-endian
                     if (prefix == QUERY)
                         return Frame(SET, 0x05, BitConverter.GetBytes((int)(Clock - UnitBase).TotalSeconds));
                     if (p.Length != 4)
                         return Fail(0x05, 0x01);
                     ClockOffset = UnitBase.AddSeconds(BitConverter.ToInt32(p, 0)) - DateTime.Now;
-                    return Frame(SET, 0x05);
+                    return Frame(SET, 0x05, BitConverter.GetBytes((int)(Clock - UnitBase).TotalSeconds));
 
                 case 0x0B: // history retrieval start (1) / end (0)
                 case 0x0C: // log retrieval start (1) / end (0)

@@ -4,6 +4,7 @@ using System.IO;
 using System.IO.Ports;
 using System.Runtime.InteropServices;
 using System.Threading;
+using Xunit;
 
 namespace ARM.Tests
 {
@@ -23,6 +24,7 @@ namespace ARM.Tests
         {
             // The WMI and radio stand-ins in this process read the same registry as the units.
             Environment.SetEnvironmentVariable("RMU_PNP_DIR", Registry);
+            Directory.CreateDirectory(Registry);
         }
 
         public static string Root
@@ -56,12 +58,32 @@ namespace ARM.Tests
                 throw new InvalidOperationException("stand-in unit did not start on " + port);
         }
 
+        /// <summary>Sends SIGTERM, so that socat removes its links and the script its entry.</summary>
+        public static void Stop(int pid)
+        {
+            kill(pid, 15);
+        }
+
         public void Dispose()
         {
             if (!process.HasExited)
             {
                 kill(-process.Id, 15);
                 process.WaitForExit(5000);
+            }
+        }
+    }
+
+    /// <summary>The tests on serial lines run one at a time; their registry folder goes at the end.</summary>
+    [CollectionDefinition("serial lines")]
+    public class SerialLines : ICollectionFixture<SerialLines.Registry>
+    {
+        public sealed class Registry : IDisposable
+        {
+            public void Dispose()
+            {
+                if (Directory.Exists(StandInUnit.Registry))
+                    Directory.Delete(StandInUnit.Registry, true);
             }
         }
     }
@@ -83,7 +105,15 @@ namespace ARM.Tests
             for (int i = 0; i < 100 && !(File.Exists(port) && File.Exists(unit)); i++)
                 Thread.Sleep(50);
             unitEnd = new SerialPort(unit, 19200);
-            unitEnd.Open();
+            try
+            {
+                unitEnd.Open();
+            }
+            catch
+            {
+                StandInUnit.Stop(socat.Id);
+                throw;
+            }
         }
 
         /// <summary>On the next bytes from the program, sends this reply.</summary>
@@ -102,7 +132,7 @@ namespace ARM.Tests
         public void Dispose()
         {
             unitEnd.Close();
-            socat.Kill();
+            StandInUnit.Stop(socat.Id);
             socat.WaitForExit(2000);
         }
     }
