@@ -21,6 +21,7 @@ namespace ARM.Tests
     /// The extract panel as the main window joins it, with a stand-in unit holding the sample
     /// files; the dialogs it opens are answered from a timer, as a user would answer them.
     /// </summary>
+    [Collection("serial lines")]
     public class ExtractPanelTests
     {
         const string Serial = "500104217";
@@ -34,7 +35,7 @@ namespace ARM.Tests
         /// <summary>Opens the main window over a fresh working folder; returns its extract panel.</summary>
         static FormMain OpenMainWindow(out CtlExtractCustom extract)
         {
-            string work = Path.Combine(Path.GetTempPath(), "armtest-" + Guid.NewGuid().ToString("N"));
+            string work = Path.Combine(StandInUnit.Registry, Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(work);
             // The folders the build makes beside the program.
             Directory.CreateDirectory("c:/ACC/Config");
