@@ -5,6 +5,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 
@@ -13,7 +14,7 @@ namespace BrightIdeasSoftware
     public delegate object ImageGetterDelegate(object rowObject);
     public delegate string AspectToStringConverterDelegate(object value);
 
-    public class ObjectListView : ListView
+    public class ObjectListView : ListView, ISupportInitialize
     {
         public enum ColumnSelectBehaviour { None, InlineMenu, Submenu, ModelDialog }
 
@@ -48,6 +49,10 @@ namespace BrightIdeasSoftware
         public bool CopySelectionOnControlC { get; set; }
         public bool CopySelectionOnControlCUsesDragSource { get; set; }
         public ColumnSelectBehaviour SelectColumnsOnRightClickBehaviour { get; set; }
+
+        // The designer code brackets its settings with these; nothing waits for the end.
+        public void BeginInit() { }
+        public void EndInit() { }
 
         public IEnumerable Objects
         {
