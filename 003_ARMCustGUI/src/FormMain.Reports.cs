@@ -37,7 +37,8 @@ namespace ARMCustGUI {
 			ctlEventTable.ReportStdUnits = config.ReportUseStdUnits;
 
 			ctlEventTable.OnUpdateDocumentCreated += (doc, filename) => {
-				if (filename == null)
+				// An empty name: the report was not written.
+				if (string.IsNullOrEmpty(filename))
 					return;
 				ctlReportTable.NewReportCreated(filename);
 				ShowReport(filename);

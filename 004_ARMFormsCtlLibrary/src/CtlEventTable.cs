@@ -554,7 +554,7 @@ namespace ARMFormsCtlLibrary
                 ReportPCTime = frmReportCfg.UsePCTime;
 
                 //Directory to store report in
-                var outdir = Path.Combine(WorkingDirectory, @"ACC\Reports");
+                var outdir = Path.Combine(WorkingDirectory, "ACC", "Reports");
                 // Reports are written under ACC\Reports in WorkingDirectory.
                 RptMgr.CreateNewReport(dateList, RptMgr.UseLocalTime, configfile, useThisTemplate, outdir);
 
@@ -715,7 +715,7 @@ namespace ARMFormsCtlLibrary
                 return;
 
             var serial = filename.Substring(0, pos);
-            var home = Path.Combine(WorkingDirectory, @"ACC\Logs\" + serial);
+            var home = Path.Combine(WorkingDirectory, "ACC", "Logs", serial);
             if (!Directory.Exists(home))
                 Directory.CreateDirectory(home);
 

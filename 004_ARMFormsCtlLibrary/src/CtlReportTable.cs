@@ -388,13 +388,13 @@ namespace ARMFormsCtlLibrary
         }
 
         /// <summary>
-        /// Returns "" if the path has no backslash, if its directory does not exist, or if it
-        /// contains neither "500" nor "502". Otherwise it returns the text from the match up to the
-        /// next backslash or the end. For example, "C:\r\500123_a\x.pdf" gives "500123_a".
+        /// Returns "" if the path has no directory separator (a backslash on Windows), if its
+        /// directory does not exist, or if it contains neither "500" nor "502". Otherwise it returns
+        /// the text from the match up to the next separator or the end. For example, "C:\r\500123_a\x.pdf" gives "500123_a".
         /// </summary>
         private string ExtractSerialNumberFromPath(string path)
         {
-            if (!path.Contains("\\"))
+            if (path.IndexOf(Path.DirectorySeparatorChar) < 0)
                 return "";
 
             if (!Directory.Exists(Path.GetDirectoryName(path)))
@@ -412,7 +412,7 @@ namespace ARMFormsCtlLibrary
             for (int i = index; i < path.Length; i++)
             {
                 char c = path[i];
-                if (c == '\\')
+                if (c == Path.DirectorySeparatorChar)
                     break;
                 sn += c;
             }
