@@ -66,6 +66,8 @@ namespace ARMCustGUI {
 			List<Bitmap> pages = RenderPages(300.0 / 72);
 			int next = 0;
 			var doc = new PrintDocument { DocumentName = Path.GetFileName(ReportFile) };
+			// The report's pages are landscape; the paper is turned to match.
+			doc.DefaultPageSettings.Landscape = pages.Count > 0 && pages[0].Width > pages[0].Height;
 			doc.PrintPage += (s, e) => {
 				Bitmap page = pages[next++];
 				Rectangle m = e.MarginBounds;
