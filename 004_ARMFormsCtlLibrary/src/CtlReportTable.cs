@@ -390,7 +390,8 @@ namespace ARMFormsCtlLibrary
         /// <summary>
         /// Returns "" if the path has no directory separator (a backslash on Windows), if its
         /// directory does not exist, or if it contains neither "500" nor "502". Otherwise it returns
-        /// the text from the match up to the next separator or the end. For example, "C:\r\500123_a\x.pdf" gives "500123_a".
+        /// the text from the match up to the next separator or the end. For example,
+        /// "C:\r\500123_a\x.pdf" gives "500123_a".
         /// </summary>
         private string ExtractSerialNumberFromPath(string path)
         {
