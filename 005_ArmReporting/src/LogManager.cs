@@ -468,10 +468,10 @@ namespace ArmReporting
                     else if(LoadAllFiles(logfile))
                     {
                         // Called for its side effect of filling UniqueDates; its returned list is
-                        // overwritten on the next line.
+                        // overwritten on the next line, which takes the dates newest first as it does.
                         aux = GetEventHeaderInfo();
                         
-                        aux = GetEventsInfo(UniqueDates);
+                        aux = GetEventsInfo(Enumerable.Reverse(UniqueDates).ToList());
 
                         // Null here means neither log nor history loaded, so no summary file is
                         // written for this device file.

@@ -52,9 +52,9 @@ namespace ARM.Tests
 
             var lm = new LogManager { LogFiles = rm.CurrentDataFiles };
             var events = lm.GetEvents(SampleUnit.Serial, true);
-            Assert.Equal(new[] { ErrorDay, RescueDay }, events.Select(e => e.EventDate));
-            Assert.True(events[0].HasError && !events[0].HasRescueEvent);
-            Assert.True(events[1].HasRescueEvent && !events[1].HasError);
+            Assert.Equal(new[] { RescueDay, ErrorDay }, events.Select(e => e.EventDate));
+            Assert.True(events[0].HasRescueEvent && !events[0].HasError);
+            Assert.True(events[1].HasError && !events[1].HasRescueEvent);
 
             // One row per day, newest first, for a single file shown on its own.
             Assert.True(lm.LoadAllFiles(SampleUnit.Rmc(work)));
@@ -78,8 +78,8 @@ namespace ARM.Tests
             File.Delete(rmc.Replace(".rmc", ".rml"));
             File.Delete(rmc.Replace(".rmc", ".rmh"));
             var events = new LogManager { LogFiles = new List<string> { rmc } }.GetEvents(SampleUnit.Serial);
-            Assert.Equal(new[] { ErrorDay, RescueDay }, events.Select(e => e.EventDate));
-            Assert.True(events[1].HasRescueEvent);
+            Assert.Equal(new[] { RescueDay, ErrorDay }, events.Select(e => e.EventDate));
+            Assert.True(events[0].HasRescueEvent);
             Assert.Equal(written, File.ReadAllText(summary));
         }
 
