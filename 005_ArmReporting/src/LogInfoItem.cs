@@ -52,7 +52,8 @@ namespace ArmReporting
             int index = filename.IndexOf("_");
             this.SerialNumber = filename.Substring(0, index);
 
-            this.Reported = summary.IsReported;
+            // The event table marks a reported event by its LastReportedDate in the summary.
+            this.Reported = summary.IsReported || summary.LastReportedDate > DateTime.MinValue;
         }
 
         public DataEvent EventSource { get; set; }

@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using System.Xml.Linq;
+using ArmReporting;
 using ARMCustGUI;
 using ARMFormsCtlLibrary;
 using ARMFormsCtlLibrary.Forms;
@@ -194,6 +195,8 @@ namespace ARM.Tests
             var reported = summary.Descendants("EventSummary")
                 .Single(e => (string)e.Element("StartEventDate") == "2026-12-02T14:03:00");
             Assert.NotEqual(DateTime.MinValue, (DateTime)reported.Element("LastReportedDate"));
+            var relisted = new LogManager { LogFiles = new List<string> { Path.Combine(work, "ACC", "Logs", Serial, Rmc + ".rmc") } };
+            Assert.True(relisted.GetEvents(Serial).Single(e => e.EventDate.Day == 2).Reported);
 
             // The new report is listed, selected and shown: three pages in the viewer.
             Assert.Equal(pdf, ((PublishedReportItem)reports.SelectedObject).ReportName);
