@@ -196,6 +196,28 @@ namespace ARM.Tests
         }
 
         [Fact]
+        public void EveryFrameSentAndReceivedIsLogged()
+        {
+            using (new StandInUnit("usb", "COM48"))
+            {
+                string log = Path.Combine(TempDir(), "comm.txt");
+                var collector = Collect(TempDir(), out var info);
+                try
+                {
+                    collector.EnableDebug(true, log);
+                    Assert.True(collector.Ping());
+                    string[] lines = File.ReadAllLines(log);
+                    Assert.StartsWith("TX -  Cmd:  21-00-00-00-3A-C5", lines[0]);
+                    Assert.StartsWith("RX - Resp:  ", lines[1]);
+                }
+                finally
+                {
+                    collector.StopCollection();
+                }
+            }
+        }
+
+        [Fact]
         public void AUnitThatStopsIsReportedDisconnected()
         {
             var unit = new StandInUnit("usb", "COM47");
