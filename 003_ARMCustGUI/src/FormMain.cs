@@ -14,7 +14,7 @@ namespace ARMCustGUI {
 
 		public FormMain() {
 			Text = "ARM";
-			Width = 1400;
+			Width = 1500;
 			Height = 900;
 			splitViewer.Panel1.Controls.Add(splitEvents);
 			splitMain.Panel2.Controls.Add(splitViewer);
@@ -23,7 +23,7 @@ namespace ARMCustGUI {
 			config = ARMAppConfigFile.LoadConfig();
 			if (config == null) {
 				config = new ARMAppConfig {
-					SplitterMainDistance = 420,
+					SplitterMainDistance = 480,
 					SplitterEventsDistance = 420,
 					SplitterViewerDistance = 480,
 					WorkingDirectory = @"c:\acc"

@@ -36,7 +36,7 @@ namespace ARM.Tests
             form.Close();
 
             var saved = ARMAppConfigFile.LoadConfig();
-            Assert.Equal(420, saved.SplitterMainDistance);
+            Assert.Equal(480, saved.SplitterMainDistance);
             Assert.Equal(480, saved.SplitterViewerDistance);
         }
     }
