@@ -1,5 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
+using System.Drawing;
+using System.Drawing.Printing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -11,6 +14,7 @@ using ARMCustGUI;
 using ARMFormsCtlLibrary;
 using ARMFormsCtlLibrary.Forms;
 using BrightIdeasSoftware;
+using PdfSharp.Pdf;
 using Xunit;
 
 namespace ARM.Tests
@@ -29,15 +33,21 @@ namespace ARM.Tests
         ObjectListView events, reports;
         ToolStrip eventTools, reportTools;
 
-        void Start(string name, params string[] reportSerials)
+        void Start(string name, params string[] reportSerials) => Start(name, true, reportSerials);
+
+        void Start(string name, bool withLogs, params string[] reportSerials)
         {
             work = Path.GetFullPath(Path.Combine("panels", name));
             if (Directory.Exists(work))
                 Directory.Delete(work, true);
+            Directory.CreateDirectory(work);
             string logs = Path.Combine(work, "ACC", "Logs", Serial);
-            Directory.CreateDirectory(logs);
-            foreach (string f in Directory.GetFiles("Data"))
-                File.Copy(f, Path.Combine(logs, Path.GetFileName(f)));
+            if (withLogs)
+            {
+                Directory.CreateDirectory(logs);
+                foreach (string f in Directory.GetFiles("Data"))
+                    File.Copy(f, Path.Combine(logs, Path.GetFileName(f)));
+            }
             foreach (string sn in reportSerials)
             {
                 string dir = Path.Combine(work, "ACC", "Reports", sn);
@@ -60,7 +70,8 @@ namespace ARM.Tests
             eventTools = Find<ToolStrip>(evt);
             reportTools = Find<ToolStrip>(rpt);
             // The event table fills itself a second after it loads.
-            Pump(() => events.Items.Count > 0);
+            if (withLogs)
+                Pump(() => events.Items.Count > 0);
         }
 
         public void Dispose()
@@ -133,8 +144,26 @@ namespace ARM.Tests
         {
             var row = events.Objects.Cast<EventItem>().First(i => i.Day == day);
             events.SelectObject(row);
-            typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic)
-                .Invoke(events, new object[] { EventArgs.Empty });
+            Invoke(events, "OnClick");
+        }
+
+        static void Invoke(Control c, string method) =>
+            typeof(Control).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic)
+                .Invoke(c, new object[] { EventArgs.Empty });
+
+        /// <summary>
+        /// The listed report of the serial, rewritten as a real report of two landscape pages and
+        /// selected.
+        /// </summary>
+        string SelectReport()
+        {
+            var item = (PublishedReportItem)reports.Objects.Cast<object>().Single();
+            var pdf = new PdfDocument();
+            for (int i = 0; i < 2; i++)
+                pdf.AddPage().Orientation = PdfSharp.PageOrientation.Landscape;
+            pdf.Save(item.ReportName);
+            reports.SelectObject(item);
+            return item.ReportName;
         }
 
         List<string> Days() => events.Objects.Cast<EventItem>().Select(i => i.Day).ToList();
@@ -224,6 +253,124 @@ namespace ARM.Tests
             Click(reportTools, "tsbtnTrash");
             Assert.False(File.Exists(item.ReportName));
             Assert.Equal(0, reports.Items.Count);
+        }
+
+        [Fact]
+        public void AnRmcFileFromAnotherFolderIsImportedUnderLogsSerialAndListed()
+        {
+            Start("import", false);
+            string elsewhere = Path.Combine(work, "elsewhere");
+            Directory.CreateDirectory(elsewhere);
+            foreach (string f in Directory.GetFiles("Data"))
+                File.Copy(f, Path.Combine(elsewhere, Path.GetFileName(f)));
+
+            // The file dialog answered as a user types a full path into its file name box.
+            Answer(f => f.Text == "Open", f =>
+            {
+                f.Controls.OfType<ComboBox>().Single(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text =
+                    Path.Combine(elsewhere, Rmc + ".rmc");
+                f.Controls.OfType<Button>().Single(b => b.Text == "Open").PerformClick();
+            });
+            Click(eventTools, "tsmiOpenFile");
+
+            string logs = Path.Combine(work, "ACC", "Logs", Serial);
+            foreach (string ext in new[] { ".rmc", ".rml", ".rmh" })
+                Assert.True(File.Exists(Path.Combine(logs, Rmc + ext)));
+            Assert.Equal(Serial, eventTools.Items["tscomboSerNum"].Text);
+            Pump(() => events.Items.Count == 2);
+        }
+
+        [Fact]
+        public void TheFoldersOfAnEventAndOfAReportAreOpenedInExplorer()
+        {
+            Start("folders", Serial);
+            // An explorer.exe of the test's own, first on the PATH, notes the folder it is given.
+            string bin = Path.Combine(work, "bin"), opened = Path.Combine(work, "opened.txt");
+            Directory.CreateDirectory(bin);
+            File.WriteAllText(Path.Combine(bin, "explorer.exe"), "#!/bin/sh\necho \"$1\" >> '" + opened + "'\n");
+            Process.Start("chmod", "+x " + Path.Combine(bin, "explorer.exe")).WaitForExit();
+            string path = Environment.GetEnvironmentVariable("PATH");
+            Environment.SetEnvironmentVariable("PATH", bin + Path.PathSeparator + path);
+            try
+            {
+                ClickEventRow("2026-12-02");
+                Click(eventTools, "tsmiOpenFolder");
+                Pump(() => File.Exists(opened) && File.ReadAllLines(opened).Length == 1);
+                reports.SelectObject(reports.Objects.Cast<object>().Single());
+                Click(reportTools, "tsbtnOpenFolder");
+                Pump(() => File.ReadAllLines(opened).Length == 2);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("PATH", path);
+            }
+            Assert.Equal(new[] { Path.Combine(work, "ACC", "Logs", Serial), Path.Combine(work, "ACC", "Reports", Serial) },
+                File.ReadAllLines(opened));
+        }
+
+        [Fact]
+        public void AListedReportIsOpenedInTheViewerByDoubleClick()
+        {
+            Start("open", Serial);
+            string pdf = SelectReport();
+            Invoke(reports, "OnDoubleClick");
+            var viewer = Find<ReportViewer>(form);
+            Assert.Equal(pdf, viewer.ReportFile);
+            Assert.Equal(2, viewer.PageCount);
+            Assert.True(reportTools.Items["tsbtnPrint"].Visible);
+        }
+
+        [Fact]
+        public void TheViewerZoomsPrintsItsPagesAndShowsTheAbout()
+        {
+            Start("viewer", Serial);
+            string pdf = SelectReport();
+            Click(reportTools, "tsbtnOpenFile");
+            var viewer = Find<ReportViewer>(form);
+            Func<int> width = () => viewer.Controls[0].Width;
+            int shown = width();
+            Click(reportTools, "tsbtnZoomIn");
+            Assert.InRange(width(), shown * 1.24, shown * 1.26);
+            Click(reportTools, "tsbtnZoomOut");
+            Click(reportTools, "tsbtnZoomOut");
+            Assert.InRange(width(), shown / 1.26, shown / 1.24);
+
+            // No printer here: the print dialog's document is handed a page at a time to a bitmap,
+            // as a printer would take it, and the dialog is cancelled.
+            PrintDocument doc = null;
+            var printed = new List<Bitmap>();
+            Answer(f => f.Text == "Print", f =>
+            {
+                doc = ((PrintDialog)f.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)
+                    .Select(x => x.GetValue(f)).First(v => v is PrintDialog)).Document;
+                var raise = typeof(PrintDocument).GetMethod("OnPrintPage", BindingFlags.Instance | BindingFlags.NonPublic);
+                PrintPageEventArgs e;
+                do
+                {
+                    var page = new Bitmap(1100, 850);
+                    printed.Add(page);
+                    e = new PrintPageEventArgs(Graphics.FromImage(page), new Rectangle(100, 100, 900, 650),
+                        new Rectangle(0, 0, 1100, 850), doc.DefaultPageSettings);
+                    raise.Invoke(doc, new object[] { e });
+                } while (e.HasMorePages && printed.Count < 10);
+                f.Controls.OfType<Button>().Single(b => b.Text == "Cancel").PerformClick();
+            });
+            Click(reportTools, "tsbtnPrint");
+            Assert.Equal(Path.GetFileName(pdf), doc.DocumentName);
+            Assert.Equal(2, printed.Count);
+            // Each page is drawn, white, inside the margins and nowhere else.
+            Assert.InRange(printed[1].GetPixel(550, 400).GetBrightness(), 0.98f, 1f);
+            Assert.Equal(0, printed[1].GetPixel(550, 800).A);
+            Assert.Equal(0, printed[1].GetPixel(50, 400).A);
+
+            string about = null;
+            Answer(f => f.Text.StartsWith("About"), f =>
+            {
+                about = f.Controls.OfType<Label>().Single().Text;
+                f.Controls.OfType<Button>().Single().PerformClick();
+            });
+            Click(reportTools, "tsbtnAbout");
+            Assert.Equal("ARMCustGUI" + Environment.NewLine + "Version " + typeof(FormMain).Assembly.GetName().Version, about);
         }
     }
 }
