@@ -12,6 +12,7 @@ using ARMFormsCtlLibrary;
 using ARMFormsCtlLibrary.Forms;
 using BrightIdeasSoftware;
 using Xunit;
+using static ARM.Tests.ToolStrips;
 
 namespace ARM.Tests
 {
@@ -109,21 +110,6 @@ namespace ARM.Tests
                 answer(f);
             };
             timer.Start();
-        }
-
-        static void Click(ToolStrip tools, string name) => FindItem(tools.Items, name).PerformClick();
-
-        static ToolStripItem FindItem(ToolStripItemCollection items, string name)
-        {
-            foreach (ToolStripItem item in items)
-            {
-                if (item.Name == name)
-                    return item;
-                var inner = item is ToolStripDropDownItem dd ? FindItem(dd.DropDownItems, name) : null;
-                if (inner != null)
-                    return inner;
-            }
-            return null;
         }
 
         /// <summary>
