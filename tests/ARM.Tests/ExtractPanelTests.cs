@@ -124,6 +124,7 @@ namespace ARM.Tests
             return null;
         }
 
+        /// <summary>The unit's information as the panel lists it, value by name.</summary>
         static Dictionary<string, string> Rows(CtlExtractCustom extract)
         {
             return Find<ListView>(extract, "objLV").Items.Cast<ListViewItem>().ToDictionary(i => i.SubItems[0].Text, i => i.SubItems[1].Text);
