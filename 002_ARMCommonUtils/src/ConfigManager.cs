@@ -146,10 +146,10 @@ namespace ARMCommonUtils
             if (list.Count > 0)
             {
                 string tmp = list[0].Item2;
-                // Keeps the text after the last backslash. For "a\b.rmh" (length 7, backslash at
-                // index 1) this is Substring(2, 5), giving "b.rmh". With no backslash, LastIndexOf
-                // gives -1 and the whole string is kept.
-                tmp = tmp.Substring(tmp.LastIndexOf("\\")+1, tmp.Length - tmp.LastIndexOf("\\") - 1);
+                // Keeps the text after the last backslash or system separator (a download under
+                // Mono writes "/"). For "a\b.rmh" (backslash at index 1) this is Substring(2),
+                // giving "b.rmh". With neither, LastIndexOfAny gives -1 and the whole string is kept.
+                tmp = tmp.Substring(tmp.LastIndexOfAny(new[] { '\\', Path.DirectorySeparatorChar })+1);
                 filename = tmp;
             }
 

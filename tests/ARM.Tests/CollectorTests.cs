@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -102,45 +103,68 @@ namespace ARM.Tests
             }
         }
 
-        [Fact]
-        public void ADownloadWritesTheThreeFilesThatLogManagerLoads()
+        /// <summary>
+        /// Downloads the sample unit's files from a stand-in unit into work, the given number of
+        /// times a second apart (the files are named by the second), and gives each .rmc.
+        /// </summary>
+        internal static List<string> DownloadSample(string work, string port, int times)
         {
-            string work = TempDir();
             string sample = Path.GetFullPath(Path.Combine("Data", SampleUnit.Name));
-            using (new StandInUnit("usb", "COM44", "--rmc", sample + ".rmc", "--rml", sample + ".rml", "--rmh", sample + ".rmh"))
+            using (new StandInUnit("usb", port, "--rmc", sample + ".rmc", "--rml", sample + ".rml", "--rmh", sample + ".rmh"))
             {
                 var collector = Collect(work, out var info);
                 try
                 {
-                    var done = new ManualResetEvent(false);
+                    var done = new AutoResetEvent(false);
                     string rmhDone = null;
                     collector.OnUpdateHistoryFileCompleted += f => { rmhDone = f; done.Set(); };
-                    Assert.True(collector.RetrieveData());
-                    Assert.True(done.WaitOne(30000));
-
-                    string rmc = Directory.GetFiles(Path.Combine(work, "ACC", "Logs", SampleUnit.Serial), "*.rmc").Single();
-                    Assert.Equal(Path.ChangeExtension(rmc, ".rmh"), rmhDone);
-                    string text = File.ReadAllText(rmc);
-                    foreach (string ext in new[] { ".rml", ".rmh" })
+                    var rmcs = new List<string>();
+                    for (int i = 0; i < times; i++)
                     {
-                        string file = Path.ChangeExtension(rmc, ext);
-                        byte[] got = File.ReadAllBytes(file);
-                        Assert.Equal(File.ReadAllBytes(sample + ext), got);
-                        byte[] crc = new CRC().CRC16(got);
-                        Assert.Contains("File_name=" + file + Environment.NewLine + "File_size=" + got.Length +
-                            Environment.NewLine + "File_CRC=" + (crc[0] + (crc[1] << 8)), text);
+                        if (i > 0)
+                            Thread.Sleep(1000);
+                        Assert.True(collector.RetrieveData());
+                        Assert.True(done.WaitOne(30000));
+                        rmcs.Add(Path.ChangeExtension(rmhDone, ".rmc"));
                     }
-
-                    var lm = new LogManager();
-                    Assert.True(lm.LoadAllFiles(rmc));
-                    Assert.Equal(new[] { new DateTime(2026, 12, 2, 14, 3, 0), new DateTime(2026, 11, 28, 9, 10, 0) },
-                        lm.GetEventHeaderInfo().Select(d => d.EventDate));
+                    return rmcs;
                 }
                 finally
                 {
                     collector.StopCollection();
                 }
             }
+        }
+
+        [Fact]
+        public void ADownloadWritesTheThreeFilesThatLogManagerLoads()
+        {
+            string work = TempDir();
+            List<string> rmcs = DownloadSample(work, "COM44", 2);
+            string rmc = rmcs[0];
+            string sample = Path.Combine("Data", SampleUnit.Name);
+            Assert.Equal(rmcs, Directory.GetFiles(Path.Combine(work, "ACC", "Logs", SampleUnit.Serial), "*.rmc").OrderBy(f => f));
+            foreach (string ext in new[] { ".rml", ".rmh" })
+                Assert.Equal(File.ReadAllBytes(sample + ext), File.ReadAllBytes(Path.ChangeExtension(rmc, ext)));
+
+            // Each download's .rmc names its own files, with their sizes and CRCs.
+            foreach (string each in rmcs)
+            {
+                string text = File.ReadAllText(each);
+                foreach (string ext in new[] { ".rml", ".rmh" })
+                {
+                    string file = Path.ChangeExtension(each, ext);
+                    byte[] got = File.ReadAllBytes(file);
+                    byte[] crc = new CRC().CRC16(got);
+                    Assert.Contains("File_name=" + file + Environment.NewLine + "File_size=" + got.Length +
+                        Environment.NewLine + "File_CRC=" + (crc[0] + (crc[1] << 8)), text);
+                }
+            }
+
+            var lm = new LogManager();
+            Assert.True(lm.LoadAllFiles(rmc));
+            Assert.Equal(new[] { new DateTime(2026, 12, 2, 14, 3, 0), new DateTime(2026, 11, 28, 9, 10, 0) },
+                lm.GetEventHeaderInfo().Select(d => d.EventDate));
         }
 
         [Fact]

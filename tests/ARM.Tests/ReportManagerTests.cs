@@ -8,14 +8,21 @@ using Xunit;
 
 namespace ARM.Tests
 {
+    [Collection("serial lines")]
     public class ReportManagerTests
     {
         static readonly List<DateTime> RescueEvent = new List<DateTime> { new DateTime(2026, 12, 2, 14, 3, 0) };
 
         [Fact]
-        public void ReportIsWrittenUnderReportsSerialAndListed()
+        public void ADownloadsReportIsWrittenUnderReportsSerialAndListed()
         {
-            string work = SampleUnit.MakeWorkingDir("report");
+            // Downloaded into the program's default working folder, c:\acc, which the program
+            // hands on with the system's separator; Mono makes it below the current folder.
+            string work = @"c:\acc".Replace('\\', Path.DirectorySeparatorChar);
+            if (Directory.Exists(work))
+                Directory.Delete(work, true);
+            Directory.CreateDirectory("c:/ACC/Reports");
+            CollectorTests.DownloadSample(work, "COM57", 1);
             var rm = SampleUnit.Reports(work);
             string reports = Path.Combine(work, "ACC", "Reports");
             Assert.True(rm.CreateNewReport(RescueEvent, false, rm.CurrentDataFiles[0], "", reports));

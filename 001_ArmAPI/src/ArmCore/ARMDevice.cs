@@ -1175,6 +1175,7 @@ namespace ArmAPI.ArmCore
         {
             if (!currCfgFile.StartNewRMCFile(filename))
                 return false;
+            RmlFilename = RmhFilename = "";
             //currently add because app requires it
             currCfgFile.SetRMHFileInfo("NA", 0, 0);
             currCfgFile.SetRMLFileInfo("NA", 0, 0);
