@@ -67,7 +67,7 @@ namespace ARMCustGUI {
 			int next = 0;
 			var doc = new PrintDocument { DocumentName = Path.GetFileName(ReportFile) };
 			// The report's pages are landscape; the paper is turned to match.
-			doc.DefaultPageSettings.Landscape = pages.Count > 0 && pages[0].Width > pages[0].Height;
+			bool landscape = pages.Count > 0 && pages[0].Width > pages[0].Height;
 			doc.PrintPage += (s, e) => {
 				Bitmap page = pages[next++];
 				Rectangle m = e.MarginBounds;
@@ -77,8 +77,16 @@ namespace ARMCustGUI {
 			};
 			try {
 				using (var dlg = new PrintDialog { Document = doc, UseEXDialog = true }) {
-					if (dlg.ShowDialog(this) == DialogResult.OK)
-						doc.Print();
+					if (dlg.ShowDialog(this) != DialogResult.OK)
+						return;
+					PageSettings paper = doc.DefaultPageSettings;
+					// Mono lays a landscape page out turned and also hands CUPS "landscape", which
+					// turns every page after the first a second time: there the paper size is turned.
+					if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+						paper.Landscape = landscape;
+					else if (landscape)
+						paper.PaperSize = new PaperSize(paper.PaperSize.PaperName, paper.PaperSize.Height, paper.PaperSize.Width);
+					doc.Print();
 				}
 			}
 			catch (Exception ex) {

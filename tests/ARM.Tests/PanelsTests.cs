@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
-using System.Drawing;
 using System.Drawing.Printing;
 using System.IO;
 using System.Linq;
@@ -321,33 +320,24 @@ namespace ARM.Tests
             Click(reportTools, "tsbtnZoomOut");
             Assert.InRange(width(), shown / 1.26, shown / 1.24);
 
-            // No printer here: the print dialog's document is handed a page at a time to a bitmap,
-            // as a printer would take it, and the dialog is cancelled.
+            // The print dialog's OK on the printer (stubs/printer.sh) prints through a preview
+            // controller, recording the page settings each page is printed with.
+            Assert.True(PrinterSettings.InstalledPrinters.Count > 0, "no printer: run stubs/printer.sh");
             PrintDocument doc = null;
-            var printed = new List<Bitmap>();
+            var papers = new List<PageSettings>();
             Answer(f => f.Text == "Print", f =>
             {
                 doc = ((PrintDialog)f.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)
                     .Select(x => x.GetValue(f)).First(v => v is PrintDialog)).Document;
-                var raise = typeof(PrintDocument).GetMethod("OnPrintPage", BindingFlags.Instance | BindingFlags.NonPublic);
-                PrintPageEventArgs e;
-                do
-                {
-                    var page = new Bitmap(1100, 850);
-                    printed.Add(page);
-                    e = new PrintPageEventArgs(Graphics.FromImage(page), new Rectangle(100, 100, 900, 650),
-                        new Rectangle(0, 0, 1100, 850), doc.DefaultPageSettings);
-                    raise.Invoke(doc, new object[] { e });
-                } while (e.HasMorePages && printed.Count < 10);
-                f.Controls.OfType<Button>().Single(b => b.Text == "Cancel").PerformClick();
+                doc.PrintController = new PreviewPrintController();
+                doc.PrintPage += (s, e) => papers.Add(e.PageSettings);
+                f.Controls.OfType<Button>().Single(b => b.Text == "OK").PerformClick();
             });
             Click(reportTools, "tsbtnPrint");
             Assert.Equal(Path.GetFileName(pdf), doc.DocumentName);
-            Assert.Equal(2, printed.Count);
-            // Each page is drawn, white, inside the margins and nowhere else.
-            Assert.InRange(printed[1].GetPixel(550, 400).GetBrightness(), 0.98f, 1f);
-            Assert.Equal(0, printed[1].GetPixel(550, 800).A);
-            Assert.Equal(0, printed[1].GetPixel(50, 400).A);
+            // Every page on landscape paper, which CUPS is not asked to turn a second time.
+            Assert.Equal(2, papers.Count);
+            Assert.All(papers, p => Assert.True(p.PaperSize.Width > p.PaperSize.Height && !p.Landscape));
 
             string about = null;
             Answer(f => f.Text.StartsWith("About"), f =>
