@@ -28,7 +28,8 @@ namespace ARM.Tests
         public void MainWindowStartsWithDefaultsAndSavesOnClose()
         {
             Directory.CreateDirectory("c:/ACC/Config");
-            File.Delete("c:/ACC/Config/ARMAppConfig.xml");
+            // The file the program writes: Mono names it literally, backslashes and all.
+            File.Delete(@"c:\ACC\Config\ARMAppConfig.xml");
             Assert.Null(ARMAppConfigFile.LoadConfig());
 
             var form = new FormMain();
