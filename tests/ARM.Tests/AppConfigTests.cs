@@ -28,8 +28,10 @@ namespace ARM.Tests
         public void MainWindowStartsWithDefaultsAndSavesOnClose()
         {
             Directory.CreateDirectory("c:/ACC/Config");
-            // The file the program writes: Mono names it literally, backslashes and all.
+            // Mono writes the program's file at times under its literal name, backslashes and all,
+            // at times mapped into c:/ACC/Config: both go.
             File.Delete(@"c:\ACC\Config\ARMAppConfig.xml");
+            File.Delete("c:/ACC/Config/ARMAppConfig.xml");
             Assert.Null(ARMAppConfigFile.LoadConfig());
 
             var form = new FormMain();
