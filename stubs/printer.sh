@@ -4,7 +4,7 @@
 # folder where printed pages land as PDF files.
 set -eu
 pgrep -x cupsd >/dev/null || cupsd
-until lpstat -r 2>/dev/null | grep -q "is running"; do sleep 0.2; done
+for i in $(seq 50); do lpstat -r 2>/dev/null | grep -q "is running" && break; sleep 0.2; done
 if ! lpstat -p PDF >/dev/null 2>&1; then
 	lpadmin -p PDF -v cups-pdf:/ -P /usr/share/ppd/cups-pdf/CUPS-PDF_opt.ppd -E
 	lpadmin -d PDF
