@@ -327,5 +327,53 @@ namespace ARM.Tests
                 device.ClosePort();
             }
         }
+
+        [Fact]
+        public void AShortOrMismatchedReplyFailsTheCommand()
+        {
+            using (var line = new ScriptedLine("COM51"))
+            {
+                var device = Open(line);
+                line.AnswerNext(Reply(0x21, 0x10, 0x01, 0x00, 0x00));
+                Assert.False(device.SetMaintMode());
+                line.AnswerNext(Reply(0x21, 0x18, 0x04, 0x00, 0x01, 0x02, 0x03, 0x04));
+                Assert.False(device.GetBatteryInfo(out int serial, out int charge, out string expiry));
+                foreach (Func<bool> value in new Func<bool>[] { device.GetReadPointer, device.GetLogWritePointer, device.GetHistoryWritePointer })
+                {
+                    line.AnswerNext(Reply(0x21, 0x28, 0x01, 0x00, 0x02));
+                    Assert.False(value());
+                }
+                // A clock set after a clock read is checked as a set.
+                line.AnswerNext(Reply(0x21, 0x05, 0x04, 0x00, 0x00, 0x00, 0x00, 0x00));
+                Assert.True(device.GetDateTime(out string time));
+                line.AnswerNext(Reply(0x21, 0x05, 0x00, 0x00));
+                Assert.True(device.SetDateTime(new DateTime(2031, 2, 3, 4, 5, 6)));
+                device.ClosePort();
+            }
+        }
+
+        [Fact]
+        public void OnlyTheCommandThatTimedOutReportsATimeoutAndAPingEchoIsFoundAfterOtherBytes()
+        {
+            using (var line = new ScriptedLine("COM52"))
+            {
+                var comm = new Comm(line.Port, 19200);
+                var version = new ARMCmdSWVersion();
+                version.SetSerialPort(comm);
+                line.AnswerNext(0x06);
+                Assert.False(version.ProcessCmd());
+                Assert.True(version.LastFailTimedOut);
+                line.AnswerNext(Reply(0x21, 0x28, 0x03, 0x00, 0x07, 0x17, 0x04));
+                Assert.True(version.ProcessCmd());
+                Assert.False(version.LastFailTimedOut);
+
+                var ping = new ARMCmdPing();
+                ping.SetSerialPort(comm);
+                line.AnswerNext(0x06, 0x00, 0x21, 0x00, 0x00, 0x00, 0x3A, 0xC5);
+                Assert.True(ping.ProcessCmd());
+                Assert.True(ping.DeviceFound);
+                comm.ClosePort();
+            }
+        }
     }
 }

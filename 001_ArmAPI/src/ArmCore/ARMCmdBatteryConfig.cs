@@ -55,6 +55,11 @@ namespace ArmAPI.ArmCore
                     // separator, giving for example 2025/03.
                     BatteryExpiration = battContent.BatteryExpiration.ToString("yyyy\\/MM");
                 }
+                else
+                {
+                    LastCmdFailed = true;
+                    return false;
+                }
             }
             catch (Exception ex)
             {

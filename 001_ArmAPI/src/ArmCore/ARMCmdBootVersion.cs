@@ -27,9 +27,8 @@ namespace ArmAPI.ArmCore
             int rtncmd = CheckDataAndReturnStartPos(CONSTANTS.CMD_UNIT_BOOTLOADER[1]);
             if (rtncmd>=0)
             {
-                // The bound grows with rtncmd, so replies whose frame starts late are rejected
-                // even when they are long enough.
-                if (rawRcvData.Count() - rtncmd > rtncmd + 3)
+                // The length bytes at rtncmd + 2 and rtncmd + 3 must be in range.
+                if (rawRcvData.Count() > rtncmd + 3)
                 {
                     // The string length is the frame length minus 2; the range check below keeps
                     // Array.Copy inside the buffer.

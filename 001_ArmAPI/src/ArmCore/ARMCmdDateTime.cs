@@ -19,6 +19,7 @@ namespace ArmAPI.ArmCore
         public ARMCmdDateTime()
         {
             command = getDT;
+            isGetCmd = true;
         }
 
         public void PrepSetDateTime(DateTime dt)

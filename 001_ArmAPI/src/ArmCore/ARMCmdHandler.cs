@@ -18,8 +18,7 @@ namespace ArmAPI.ArmCore
         /// </summary>
         public int Timeoutms { get { return timeoutms; } set { timeoutms = value; } }
         /// <summary>
-        /// Set on timeout and never cleared in this class, so LastFailTimedOut stays true after a
-        /// later success.
+        /// Set on timeout and cleared when the next command starts.
         /// </summary>
         protected bool timeoutReadWrite = false;
         protected int timeoutms = 1000;
@@ -111,6 +110,7 @@ namespace ArmAPI.ArmCore
         {
             try
             {
+                timeoutReadWrite = false;
                 if (comm == null || !comm.IsOpen())
                 {
                     LastCmdFailed = true;
@@ -124,8 +124,9 @@ namespace ArmAPI.ArmCore
                 if (!comm.WriteAndRead(command, timeoutms))
                 {
                     Console.WriteLine("Message Timeout!");
-                    // A timeout sets timeoutReadWrite but leaves LastCmdFailed false.
+                    // A timeout sets both timeoutReadWrite and LastCmdFailed.
                     timeoutReadWrite = true;
+                    LastCmdFailed = true;
                     return false;
                 }
 
@@ -142,6 +143,19 @@ namespace ArmAPI.ArmCore
                 return false;
 
             }
+        }
+
+        /// <summary>
+        /// True when pattern appears in data as one contiguous run of bytes.
+        /// </summary>
+        protected static bool ContainsRun(byte[] data, byte[] pattern)
+        {
+            for (int i = 0; i + pattern.Length <= data.Length; i++)
+            {
+                if (data.Skip(i).Take(pattern.Length).SequenceEqual(pattern))
+                    return true;
+            }
+            return false;
         }
 
         protected int CheckDataAndReturnStartPos(int cmdCode)

@@ -65,9 +65,8 @@ namespace ArmAPI.ArmCore
                         break;
                 }
 
-                // Set-based check: fails only if some byte value of the expected reply is absent
-                // from the received data.
-                if (datachk.Except(datcheck).Any())
+                // The expected reply must appear in the received data as one contiguous run.
+                if (!ContainsRun(datcheck, datachk))
                 {
                     LastCmdFailed = true;
                     return false;

@@ -34,9 +34,8 @@ namespace ArmAPI.ArmCore
             int i = 0;
             while (i < rawRcvData.Count())
             {
-                // IndexOf returns the first occurrence of a byte value, so for repeated byte
-                // values this window can start before i rather than exactly at i.
-                if (rawRcvData.Where(b=>rawRcvData.IndexOf(b)>=i).Take(cmdPingBytes.Count()).SequenceEqual(cmdPingBytes) == true)
+                // The window of ping-frame length starting exactly at i.
+                if (rawRcvData.Skip(i).Take(cmdPingBytes.Count()).SequenceEqual(cmdPingBytes) == true)
                 {
                     DeviceFound = true;
                     break;

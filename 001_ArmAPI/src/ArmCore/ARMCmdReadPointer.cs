@@ -27,15 +27,15 @@ namespace ArmAPI.ArmCore
             }
 
             int cmdrtn = CheckDataAndReturnStartPos(CONSTANTS.CMD_LOG_READ_POINTER[1]);
-            if (cmdrtn < 0)
+            if (cmdrtn < 0 || rawRcvData.Count < cmdrtn + 9)
             {
                 LastCmdFailed = true;
                 return false;
             }
 
             int pos = cmdrtn;
-            // The four-byte little-endian pointer is read at offsets 5 to 8 without a length
-            // check, so a short reply throws.
+            // The four-byte little-endian pointer is read at offsets 5 to 8; the length check above
+            // ensures cmdrtn + 8 is in range.
             this.ReadPointerLoc = rawRcvData[pos + 5] + (rawRcvData[pos + 6] << 8) + (rawRcvData[pos + 7] << 16) + (rawRcvData[pos + 8] << 24);
 
             return true;

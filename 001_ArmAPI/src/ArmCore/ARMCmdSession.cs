@@ -58,30 +58,28 @@ namespace ArmAPI.ArmCore
             if (isGetCmd)
             {
                 byte[] dta = this.rawRcvData.ToArray();
-                // Except compares distinct byte values in any order, so this holds whenever every
-                // byte value of the pattern appears anywhere in the reply, not as a contiguous
-                // run.
-                if (!Communication.CONSTANTS.CMD_SESSION_AVAILABLE.Except(dta).Any())
+                // Each pattern must appear in the reply as one contiguous run.
+                if (ContainsRun(dta, Communication.CONSTANTS.CMD_SESSION_AVAILABLE))
                 {
                     // Status 0 is available, 1 connected, 2 busy; available and busy both mark the
                     // query as failed.
                     SessionStatus = 0;   
                     LastCmdFailed = true;
                 }
-                else if (!Communication.CONSTANTS.CMD_SESSION_CONNECTED.Except(dta).Any())
+                else if (ContainsRun(dta, Communication.CONSTANTS.CMD_SESSION_CONNECTED))
                 {
                     SessionStatus = 1;
                 }
-                else if (!Communication.CONSTANTS.CMD_SESSION_BUSY.Except(dta).Any())
+                else if (ContainsRun(dta, Communication.CONSTANTS.CMD_SESSION_BUSY))
                 {
                     SessionStatus = 2;
                     LastCmdFailed = true;
                 }
-                else if (!sessionSuccess.Except(dta).Any())
+                else if (ContainsRun(dta, sessionSuccess))
                 {
                     SessionStatus = 1;
                 }
-                else if (!failedResponse.Except(dta).Any())
+                else if (ContainsRun(dta, failedResponse))
                 {
                     SessionStatus = 1;
                 }

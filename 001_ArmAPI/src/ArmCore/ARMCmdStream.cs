@@ -43,8 +43,9 @@ namespace ArmAPI.ArmCore
             }
 
             byte[] chk = rawRcvData.ToArray();
-            // The same success pattern is expected for enabling and disabling.
-            if(enableStreamSuccess.Except(chk).Any())
+            // The same success pattern is expected for enabling and disabling, as one contiguous
+            // run.
+            if(!ContainsRun(chk, enableStreamSuccess))
             {
                 LastCmdFailed = true;
                 return false;
