@@ -329,7 +329,7 @@ namespace ARM.Tests
         }
 
         [Fact]
-        public void AShortOrMismatchedReplyFailsTheCommand()
+        public void ShortRefusedOrMismatchedRepliesFailTheCommand()
         {
             using (var line = new ScriptedLine("COM51"))
             {
@@ -338,10 +338,17 @@ namespace ARM.Tests
                 Assert.False(device.SetMaintMode());
                 line.AnswerNext(Reply(0x21, 0x18, 0x04, 0x00, 0x01, 0x02, 0x03, 0x04));
                 Assert.False(device.GetBatteryInfo(out int serial, out int charge, out string expiry));
-                foreach (Func<bool> value in new Func<bool>[] { device.GetReadPointer, device.GetLogWritePointer, device.GetHistoryWritePointer })
+                foreach (Func<bool> value in new Func<bool>[] { device.GetReadPointer, device.GetLogWritePointer, device.GetHistoryWritePointer, () => device.GetMotorTally(out int tally) })
                 {
                     line.AnswerNext(Reply(0x21, 0x28, 0x01, 0x00, 0x02));
                     Assert.False(value());
+                }
+                // A refused set is a failure.
+                var sets = new Dictionary<byte, Func<bool>> { { 0x30, device.StartSession }, { 0x02, () => device.SetDeviceName("Rescue 12") }, { 0x05, () => device.SetDateTime(DateTime.Now) } };
+                foreach (var set in sets)
+                {
+                    line.AnswerNext(Reply(0x3F, set.Key, 0x01, 0x00, 0x01));
+                    Assert.False(set.Value());
                 }
                 // A clock set after a clock read is checked as a set.
                 line.AnswerNext(Reply(0x21, 0x05, 0x04, 0x00, 0x00, 0x00, 0x00, 0x00));

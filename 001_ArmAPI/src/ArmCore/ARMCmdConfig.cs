@@ -7,7 +7,7 @@ namespace ArmAPI.ArmCore
 {
     /// <summary>
     /// Reads or writes one indexed configuration entry. Get replies are parsed into the config
-    /// manager; set replies are only checked by the base.
+    /// manager; set replies must hold the unit's success frame.
     /// </summary>
     public class ARMCmdConfig : ARMCmdHandler
     {
@@ -117,8 +117,12 @@ namespace ArmAPI.ArmCore
 
         private bool ProcessSetCmd()
         {
-
-            return false;
+            if (CheckDataAndReturnStartPos(CONSTANTS.CMD_SET_UNIT_CONFIG[1]) < 0)
+            {
+                LastCmdFailed = true;
+                return false;
+            }
+            return true;
         }
 
 
@@ -129,8 +133,8 @@ namespace ArmAPI.ArmCore
                 return false;
             }
 
-            // Set commands succeed on the base check alone.
-            return (isGetCmd == true ? ProcessGetCmd() : true);
+            // Set commands succeed when the unit's success frame for the command is found.
+            return (isGetCmd == true ? ProcessGetCmd() : ProcessSetCmd());
 
 
         }

@@ -74,7 +74,13 @@ namespace ArmAPI.ArmCore
                 return false;
             }
 
-            // Set commands succeed on the base check alone; only get commands decode the time.
+            // Set commands succeed when the unit's success frame is found; only get commands decode
+            // the time.
+            if (!isGetCmd && CheckDataAndReturnStartPos(CONSTANTS.CMD_SET_UNIT_DATETIME[1]) < 0)
+            {
+                LastCmdFailed = true;
+                return false;
+            }
             return (!isGetCmd || GetDateTime());
         }
     }

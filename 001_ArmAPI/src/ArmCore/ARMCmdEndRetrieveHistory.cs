@@ -3,8 +3,7 @@ using System.Linq;
 namespace ArmAPI.ArmCore
 {
     /// <summary>
-    /// Ends history download; the reply must contain every byte value of the terminate
-    /// acknowledgement.
+    /// Ends history download; the reply must contain the terminate acknowledgement.
     /// </summary>
     public class ARMCmdEndRetrieveHistory : ARMCmdHandler
     {
@@ -21,7 +20,7 @@ namespace ArmAPI.ArmCore
                 return false;
             }
 
-            if (historyTerminateSuccess.Except(rawRcvData).Any())
+            if (!ContainsRun(rawRcvData.ToArray(), historyTerminateSuccess))
             {
                 LastCmdFailed = true;
                 return false;

@@ -3,7 +3,7 @@ using System.Linq;
 namespace ArmAPI.ArmCore
 {
     /// <summary>
-    /// Ends log download; the reply must contain every byte value of the terminate acknowledgement.
+    /// Ends log download; the reply must contain the terminate acknowledgement.
     /// </summary>
     public class ARMCmdEndRetrieveLog : ARMCmdHandler
     {
@@ -20,7 +20,7 @@ namespace ArmAPI.ArmCore
                 return false;
             }
            
-            if (logTerminateSuccess.Except(rawRcvData).Any())
+            if (!ContainsRun(rawRcvData.ToArray(), logTerminateSuccess))
             {
                 LastCmdFailed = true;
                 return false;

@@ -25,7 +25,7 @@ namespace ArmAPI.ArmCore
 
             int rtncmd = CheckDataAndReturnStartPos(CONSTANTS.CMD_MOTOR_TALLY[1]);
 
-            if (rtncmd<0)
+            if (rtncmd<0 || rawRcvData.Count < rtncmd + 9)
             {
                 LastCmdFailed = true;
                 return false;

@@ -5,7 +5,7 @@ namespace ArmAPI.ArmCore
 {
     /// <summary>
     /// Session command: open, close or query the session. Only query replies are decoded into
-    /// SessionStatus.
+    /// SessionStatus; open and close replies must hold the unit's success frame.
     /// </summary>
     public class ARMCmdSession : ARMCmdHandler
     {
@@ -90,6 +90,12 @@ namespace ArmAPI.ArmCore
                     LastCmdFailed = true;
                 }
 
+            }
+            else if (CheckDataAndReturnStartPos(sessionopen[1]) < 0)
+            {
+                // Open and close need the unit's success frame for the session command.
+                LastCmdFailed = true;
+                return false;
             }
                 return true;
         }
