@@ -48,9 +48,9 @@ namespace ArmReporting
             //The serial number is the first segment of ConfigFilename.
 
             string filename = Path.GetFileName(rmcfile);
-            // A file name without "_" gives index -1 and Substring throws.
+            // A file name without "_" is taken whole, less its extension.
             int index = filename.IndexOf("_");
-            this.SerialNumber = filename.Substring(0, index);
+            this.SerialNumber = index < 0 ? Path.GetFileNameWithoutExtension(filename) : filename.Substring(0, index);
 
             // The event table marks a reported event by its LastReportedDate in the summary.
             this.Reported = summary.IsReported || summary.LastReportedDate > DateTime.MinValue;

@@ -87,14 +87,14 @@ namespace ArmReporting
         public bool ConfigLoaded { get; set; }
 
         /// <summary>
-        /// Takes the value of the second config entry, so a config with exactly one entry throws
-        /// here rather than returning an empty string.
+        /// Takes the value of the second config entry; a config with fewer entries gives an empty
+        /// string.
         /// </summary>
         public string SerialNumber
         {
             get
             {
-                if (ConfigData != null && ConfigData.GetConfigData().Count > 0)
+                if (ConfigData != null && ConfigData.GetConfigData().Count > 1)
                 {
                     return ConfigData.GetConfigData().ElementAt(1).Value.Item2.ToString();
                 }
@@ -508,9 +508,9 @@ namespace ArmReporting
         /// </summary>
         private bool SortUniqueAndUpdateEventList(List<LogInfoItem> list, LogInfoItem itemToTest, bool sort)
         {
-            // The first item is added before the filter is applied, so it can appear even when the
-            // filter would reject it.
-            if (list.Count == 0)
+            // The first item needs no duplicate search; with sort it still goes through the
+            // filter below.
+            if (list.Count == 0 && !sort)
             {
                 list.Add(itemToTest);
                 return true;

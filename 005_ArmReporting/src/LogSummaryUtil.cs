@@ -176,12 +176,11 @@ namespace ARMReporting
 
                 LogSummary c = LogSummaryFile.Load(myFilename);
 
-                // A missing or unreadable file falls back to an empty summary with no RMC name.
-                // GetCreationTime below then throws, so LoadFile returns false, and by then the
-                // file names here have already been replaced with null.
+                // A missing or unreadable file returns false and leaves the file names here as
+                // they were.
                 if(c == null)
                 {
-                    c = new LogSummary();
+                    return false;
 
                 }
                 // Summaries saved without a version string are taken as "1.0.0". A malformed
@@ -358,9 +357,10 @@ namespace ARMReporting
             {
                 XmlSerializer x = new XmlSerializer(typeof(LogSummary));
                 // Any error while opening or reading returns null instead of throwing.
-                FileStream fs = new FileStream(filename, FileMode.Open);
-                cfg = (LogSummary)x.Deserialize(fs);
-                fs.Close();
+                using (FileStream fs = new FileStream(filename, FileMode.Open))
+                {
+                    cfg = (LogSummary)x.Deserialize(fs);
+                }
             }
             catch
             {
@@ -374,9 +374,10 @@ namespace ARMReporting
             {
                 XmlSerializer x = new XmlSerializer(typeof(LogSummary));
                 // false means any existing summary file is overwritten.
-                TextWriter writer = new StreamWriter(filename, false);
-                x.Serialize(writer, cfg);
-                writer.Close();
+                using (TextWriter writer = new StreamWriter(filename, false))
+                {
+                    x.Serialize(writer, cfg);
+                }
             }
             catch
             {

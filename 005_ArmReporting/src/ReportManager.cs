@@ -162,10 +162,10 @@ namespace ArmReporting
                         DirectoryInfo info = new DirectoryInfo(dir);
                         string foldername = info.Name;
 
-                        // A folder name shorter than three characters throws here. Files are
+                        // A folder name shorter than three characters is taken whole. Files are
                         // collected from every subfolder, but only names starting "500" or "502"
                         // are added as serial numbers.
-                        string firstchars = foldername.Substring(0, 3);
+                        string firstchars = foldername.Length < 3 ? foldername : foldername.Substring(0, 3);
 
                         if (firstchars == "500" || firstchars == "502")
                         {

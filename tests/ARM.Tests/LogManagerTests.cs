@@ -98,6 +98,33 @@ namespace ARM.Tests
         }
 
         [Fact]
+        public void FilteredListingHoldsOnlyTheChosenEventType()
+        {
+            string work = SampleUnit.MakeWorkingDir("filter");
+            var lm = new LogManager { LogFiles = SampleUnit.Reports(work).CurrentDataFiles };
+            lm.SetFilter(false, true);
+            Assert.Equal(new[] { ErrorDay }, lm.GetEvents(SampleUnit.Serial, true).Select(e => e.EventDate));
+        }
+
+        [Fact]
+        public void AShortFolderAndAConfigNamedWithoutUnderscoreAreListed()
+        {
+            string work = SampleUnit.MakeWorkingDir("names");
+            string logs = Path.GetDirectoryName(SampleUnit.Rmc(work));
+            Directory.CreateDirectory(Path.Combine(logs, "..", "x"));
+            foreach (string ext in new[] { ".rmc", ".rml", ".rmh" })
+                File.Move(SampleUnit.Rmc(work).Replace(".rmc", ext), Path.Combine(logs, SampleUnit.Serial + ext));
+            var rm = SampleUnit.Reports(work);
+            Assert.Equal(new[] { SampleUnit.Serial }, rm.LogSerialNumbers);
+
+            // The first listing writes the summary, the second reads it.
+            new LogManager { LogFiles = rm.CurrentDataFiles }.GetEvents(SampleUnit.Serial);
+            var events = new LogManager { LogFiles = rm.CurrentDataFiles }.GetEvents(SampleUnit.Serial);
+            Assert.Equal(new[] { RescueDay, ErrorDay }, events.Select(e => e.EventDate));
+            Assert.All(events, e => Assert.Equal(SampleUnit.Serial, e.SerialNumber));
+        }
+
+        [Fact]
         public void SameEventInTwoFilesKeepsTheEarlierFile()
         {
             string work = SampleUnit.MakeWorkingDir("twofiles");
