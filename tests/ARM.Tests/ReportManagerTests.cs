@@ -1,8 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using ARMCommonUtils;
 using ArmReporting;
+using ArmReporting.Helpers.DataProcessors;
+using MigraDoc.DocumentObjectModel;
+using MigraDoc.DocumentObjectModel.Tables;
 using PdfSharp.Pdf.IO;
 using Xunit;
 
@@ -36,6 +40,58 @@ namespace ARM.Tests
             Assert.Equal(new[] { pdf }, rm.CurrentReports);
             Assert.Equal(new[] { SampleUnit.Serial }, rm.ReportSerialNumbers);
             Assert.Equal(new[] { pdf }, rm.EnumerateReportFiles(Path.GetDirectoryName(pdf)));
+        }
+
+        [Fact]
+        public void ReportTablesShowEveryCellAndTheSecondModelsBatteryIdInDecimal()
+        {
+            string work = SampleUnit.MakeWorkingDir("tables");
+            string rmc = SampleUnit.Rmc(work);
+            File.WriteAllText(rmc, File.ReadAllText(rmc).Replace("Code_version=1.04.03", "Code_version=2.01.05"));
+            var rm = SampleUnit.Reports(work);
+            Assert.True(rm.CreateNewReport(RescueEvent, false, rmc, "", Path.Combine(work, "ACC", "Reports")));
+
+            var tables = rm.LastDocument.Sections.Cast<Section>().SelectMany(s => s.Elements.OfType<Table>()).ToList();
+            // No merged cell covers a filled one, such as the ARM version beside the device name.
+            foreach (Row row in tables.SelectMany(t => t.Rows.Cast<Row>()))
+                for (int c = 0, end = -1; c < row.Cells.Count; end = Math.Max(end, c + row.Cells[c].MergeRight), c++)
+                    Assert.True(c > end || row.Cells[c].Elements.Count == 0);
+            var texts = tables.SelectMany(t => t.Rows.Cast<Row>()).SelectMany(r => r.Cells.Cast<Cell>())
+                .SelectMany(c => c.Elements.OfType<Paragraph>()).SelectMany(p => p.Elements.OfType<Text>()).Select(t => t.Content).ToList();
+            Assert.Contains("10815", texts);
+            Assert.DoesNotContain("2A3F", texts);
+        }
+
+        static DataCollection RescueEventOf(string file)
+        {
+            var defs = new Definitions();
+            var decoder = new ARMDecoder(file, defs.velralorDataTypeDef);
+            decoder.ProcessRawData(defs);
+            var coll = new DataCollection();
+            coll.AddToCollection(decoder.armData.FindDataEventDateTime(RescueEvent[0]));
+            coll.ProcessCollection();
+            return coll;
+        }
+
+        [Fact]
+        public void CompressionFiguresCountEveryStrokeAndOnlyStrokes()
+        {
+            // A history cut off before the unit shut down (its last five bytes) ends on a run.
+            byte[] rmh = File.ReadAllBytes(Path.Combine("Data", SampleUnit.Name + ".rmh"));
+            string cut = Path.Combine(Path.GetTempPath(), "arm-cut-" + Guid.NewGuid().ToString("N") + ".rmh");
+            File.WriteAllBytes(cut, rmh.Take(rmh.Length - 5).ToArray());
+            Assert.Equal(220, new RmhDataReportProcessor(RescueEventOf(cut), false, TimeSpan.Zero, new ReportManager()).totalCompressionCount);
+
+            // A temperature message before the first stroke adds no depth.
+            string rml = Path.Combine("Data", SampleUnit.Name + ".rml");
+            double depth = new RmlDataReportProcessor(RescueEventOf(rml), false, TimeSpan.Zero, new ReportManager()).averageCompressionDepth;
+            var coll = RescueEventOf(rml);
+            var stamp = new DataTag("STROKE_TIMESTAMP") { dataType = "timestamp" };
+            stamp.SetDateTimeValue(RescueEvent[0]);
+            var temperature = new DataTag("TEMPERATURE_1") { dataType = "decimal" };
+            temperature.SetDataValue(250);
+            coll.dataCollection[0].TagList.InsertRange(4, new[] { stamp, temperature });
+            Assert.Equal(depth, new RmlDataReportProcessor(coll, false, TimeSpan.Zero, new ReportManager()).averageCompressionDepth, 6);
         }
 
         [Fact]

@@ -73,9 +73,9 @@ namespace ARMReporting.Helpers
         public void LoadInformation(string str)
         {
             List<AppString> appStr = Newtonsoft.Json.JsonConvert.DeserializeObject<List<AppString>>(str);
-            // Both fields are replaced together so they keep sharing one list. If the JSON text is
-            // "null", the list becomes null, and the lookups below allow for that.
-            strings = appStr;
+            // Both fields are replaced together so they keep sharing one list. Empty or "null"
+            // JSON text gives an empty list.
+            strings = appStr ?? new List<AppString>();
             Strings = strings;
             // The language name comes from the EnglishString of the entry named "LANGUAGE", and
             // "??" is used when there is no such entry.

@@ -571,13 +571,13 @@ namespace ArmReporting.ViewModels
             Row row = table.AddRow();
             row.Format.Font.Bold = HeaderFontBold;
             row.Cells[0].Format.Font.Size = HeaderCol1FontSize;
-            // The "2." test runs first, so a version string that contains both "2." and "1." gets
-            // the first title.
-            if (viewRptParams.CfgMgr.DeviceSoftwareVersion.Contains("2."))
+            // The model is read from the version's first number, so 2.1.x and 1.2.x get their own
+            // titles.
+            if (viewRptParams.CfgMgr.DeviceSoftwareVersion.StartsWith("2."))
             {
                 row.Cells[0].AddParagraph("EVENT SUMMARY REPORT · ARM XR (RMU-2000)");
             }
-            else if (viewRptParams.CfgMgr.DeviceSoftwareVersion.Contains("1."))
+            else if (viewRptParams.CfgMgr.DeviceSoftwareVersion.StartsWith("1."))
             {
                 row.Cells[0].AddParagraph("EVENT SUMMARY REPORT · ARM (RMU-1000)");
             }
@@ -715,7 +715,8 @@ namespace ArmReporting.ViewModels
             row.Cells[1].AddParagraph("Device Name");
 
             row.Cells[2].AddParagraph(theConfigMgr.DeviceName);
-            row.Cells[2].MergeRight = row.Cells.Count;
+            // The name keeps to its own cell; cells 3 and 4 hold the ARM version.
+            row.Cells[2].MergeRight = 0;
 
             row.Cells[3].AddParagraph("ARM Version");
             row.Cells[4].AddParagraph(theConfigMgr.CodeVersion.Major.ToString());
@@ -755,9 +756,9 @@ namespace ArmReporting.ViewModels
             row.Cells[2].VerticalAlignment = RowVerticalAlignment;
 
             row.Cells[3].AddParagraph("Target Compression");
-            // Versions containing "1." show a fixed target depth. Other versions derive the range
+            // Versions starting "1." show a fixed target depth. Other versions derive the range
             // from the configured depth table.
-            if (viewRptParams.CfgMgr.DeviceSoftwareVersion.Contains("1."))
+            if (viewRptParams.CfgMgr.DeviceSoftwareVersion.StartsWith("1."))
             {
                 //RMU-1000
                 if (viewRptParams.MetricConvert)
@@ -1260,9 +1261,9 @@ namespace ArmReporting.ViewModels
                 }
 
                 // A grey date row is added before the first timestamped entry, and again whenever
-                // the day of month differs from that of the last timestamped entry. lastStartup is
-                // updated only in the timestamped branch.
-                if (time.Day != lastStartup.Day && time != DateTime.MinValue)
+                // the shown date differs from that of the last timestamped entry. lastStartup holds
+                // that shown time and is updated only in the timestamped branch.
+                if (time != DateTime.MinValue && TimeDefinition(time).Date != lastStartup.Date)
                 {
                     row = table.AddRow();
                     row.Cells[0].AddParagraph(TimeDefinition(time).ToString("yyyy/MM/dd"));
@@ -1300,11 +1301,11 @@ namespace ArmReporting.ViewModels
                     if (e2.dataType == "BATTID")
                     {
                         // Battery IDs are left-padded to five digits, so "42" becomes "00042". For
-                        // software versions containing "1.", the value is shown in hexadecimal
+                        // software versions starting "1.", the value is shown in hexadecimal
                         // instead, so "42" becomes "2A". Convert.ToInt32 throws on non-numeric
                         // data, and that exception is not caught here.
                         string dataAnsi = String.Format("{0}", e2.data.PadLeft(5, '0'));
-                        if (viewRptParams.CfgMgr.DeviceSoftwareVersion.Contains("1."))
+                        if (viewRptParams.CfgMgr.DeviceSoftwareVersion.StartsWith("1."))
                         {
                             dataAnsi = Convert.ToInt32(e2.data).ToString("X");
                         }
@@ -1325,7 +1326,7 @@ namespace ArmReporting.ViewModels
                                     // The else branch is only the single statement after the blank
                                     // line. The alignment and content lines below it run for every
                                     // version.
-                                    if (viewRptParams.CfgMgr.DeviceSoftwareVersion.Contains("1."))
+                                    if (viewRptParams.CfgMgr.DeviceSoftwareVersion.StartsWith("1."))
                                     {
                                         row.Cells[1].AddParagraph("Battery Identifier");
                                     }
@@ -1350,7 +1351,7 @@ namespace ArmReporting.ViewModels
                                     row.Cells[2].Format.Alignment = ConfigTableDefaultAlignment;
 
                                     row = table.AddRow();
-                                    if (viewRptParams.CfgMgr.DeviceSoftwareVersion.Contains("1."))
+                                    if (viewRptParams.CfgMgr.DeviceSoftwareVersion.StartsWith("1."))
                                     {
                                         row.Cells[1].AddParagraph("Battery Identifier");
                                     }
@@ -1383,7 +1384,7 @@ namespace ArmReporting.ViewModels
                                 if (batlvl.Count > 0)
                                 {
                                     row = table.AddRow();
-                                    if (viewRptParams.CfgMgr.DeviceSoftwareVersion.Contains("1."))
+                                    if (viewRptParams.CfgMgr.DeviceSoftwareVersion.StartsWith("1."))
                                     {
                                         row.Cells[1].AddParagraph("Battery Identifier");
                                     }
@@ -1443,7 +1444,7 @@ namespace ArmReporting.ViewModels
                 }
                 else
                 {
-                    lastStartup = time;
+                    lastStartup = TimeDefinition(time);
                     row = table.AddRow();
                     row.Cells[0].AddParagraph(TimeDefinition(time).ToString("HH:mm:ss"));
                     row.Cells[0].Format.Alignment = ConfigTableDefaultAlignment;
@@ -1472,7 +1473,7 @@ namespace ArmReporting.ViewModels
             {
 
                 row = table.AddRow();
-                if (viewRptParams.CfgMgr.DeviceSoftwareVersion.Contains("1."))
+                if (viewRptParams.CfgMgr.DeviceSoftwareVersion.StartsWith("1."))
                 {
                             row.Cells[1].AddParagraph("Battery Identifier");
                 }
@@ -1481,14 +1482,14 @@ namespace ArmReporting.ViewModels
                     row.Cells[1].AddParagraph("Battery Serial Number");
                 row.Cells[1].Format.Alignment = ConfigTableDefaultAlignment;
                 row.VerticalAlignment = RowVerticalAlignment;
-                if (viewRptParams.CfgMgr.DeviceSoftwareVersion.Contains("1."))
+                if (viewRptParams.CfgMgr.DeviceSoftwareVersion.StartsWith("1."))
                 {
-                    // Versions containing "1." get the same hexadecimal display as in the loop,
+                    // Versions starting "1." get the same hexadecimal display as in the loop,
                     // and the value must parse as an integer.
                     row.Cells[2].AddParagraph(Convert.ToInt32(batResult.data).ToString("X"));
                 }
                 else
-                    row.Cells[2].AddParagraph(String.Format("{0:D000000}", batResult.data));
+                    row.Cells[2].AddParagraph(batResult.data.PadLeft(5, '0'));
                 row.Cells[2].Format.Alignment = ConfigTableDefaultAlignment;
                 row = table.AddRow();
                 row.Cells[1].AddParagraph("Battery Charge");

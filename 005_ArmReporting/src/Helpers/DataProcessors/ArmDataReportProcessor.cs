@@ -316,6 +316,7 @@ namespace ArmReporting.Helpers.DataProcessors
                 Bitmap img = (Bitmap)_rm.GetObject(name);
                 MemoryStream fileNameStrm = new MemoryStream();
                 img.Save(fileNameStrm, img.RawFormat);
+                img.Dispose();
                 if(fileNameStrm == null)
                 {
                     throw new ArgumentException("No resource with name " + name);
@@ -536,7 +537,7 @@ namespace ArmReporting.Helpers.DataProcessors
             series.Slices.Add(new PieSlice("End Compr", (int)timeTotal * .02) { Fill = colorEndCompression, IsExploded = true });
             series.Slices.Add(new PieSlice("Start Compr", (int)timeTotal * .02) { Fill = colorStartCompression, IsExploded = true });
             plotModel.Series.Add(series);
-            return GenerateGraphAddress(plotModel, 600, 250);
+            return GenerateGraphAddress(plotModel, width, height);
         }
 
         private string TickFormatter(double d)

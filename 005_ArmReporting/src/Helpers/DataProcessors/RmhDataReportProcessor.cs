@@ -57,8 +57,8 @@ namespace ArmReporting.Helpers.DataProcessors
         #region Properties
 
         /// <summary>
-        /// Fixed 594 ms per compression, so 100 compressions give 59,400 ms. The pause calculation
-        /// below uses 596 ms per compression, so the two figures never quite match.
+        /// Fixed 594 ms per compression, so 100 compressions give 59,400 ms, the same figure the
+        /// pause calculation below takes off per compression.
         /// </summary>
         public double CompressionTime
         {
@@ -245,9 +245,9 @@ namespace ArmReporting.Helpers.DataProcessors
                 // compressions give 2 × 3000 = 6000 ms.
                 int suspectedCompressions = (protocolCompressionCount / 30) * 3000;  // 3000 ms
 
-                // The pause total is recomputed as active time minus 596 ms per compression plus
-                // the protocol gaps. For example, 120,000 − 100 × 596 + 6000 = 66,400 ms.
-                totalTimePaused = TimeSpan.FromMilliseconds(activeDuration.TotalMilliseconds - (totalCompressionCount * 596) + suspectedCompressions);
+                // The pause total is recomputed as active time minus 594 ms per compression plus
+                // the protocol gaps. For example, 120,000 − 100 × 594 + 6000 = 66,600 ms.
+                totalTimePaused = TimeSpan.FromMilliseconds(activeDuration.TotalMilliseconds - (totalCompressionCount * 594) + suspectedCompressions);
 
                 if (totalTimePaused.TotalMilliseconds < 0)
                 {
@@ -400,9 +400,14 @@ namespace ArmReporting.Helpers.DataProcessors
                 }
 
             }
+            // A run still pending when the history ends is written out last.
+            if (lastPause != DateTime.MinValue)
+            {
+                _filteredList.Add(Tuple.Create(lastPause, lastType, lastCompressCount));
+            }
 
             // Each error removes one compression from its run. Two errors after the same run
-            // remove two. A run still pending when the loop ends is never written out.
+            // remove two.
             foreach (int item in errList)
             {
                 if (item >= 0)

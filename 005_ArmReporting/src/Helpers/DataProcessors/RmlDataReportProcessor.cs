@@ -157,7 +157,7 @@ namespace ArmReporting.Helpers.DataProcessors
 
 
 
-                string compressionType = "";
+                string compressionType = null;
                 DateTime lastCompression = default(DateTime);
                 double cpMs2 = 0;
                 double avgMs = 0;
@@ -252,7 +252,7 @@ namespace ArmReporting.Helpers.DataProcessors
 
                                 // Protocol gaps under 3.5 seconds are expected ventilation breaks.
                                 // They add to tPause but are not shown as pause slices.
-                                if (!compressionType.Contains(CompressionType.PROTOCOL.ToString()) || timediff_ms >= 3500)
+                                if (compressionType == null || !compressionType.Contains(CompressionType.PROTOCOL.ToString()) || timediff_ms >= 3500)
                                 {
                                     try
                                     {
@@ -336,10 +336,8 @@ namespace ArmReporting.Helpers.DataProcessors
                             try
                             {
                                 timeDiff = currentDate.Subtract(lastCompression);
-                                // TimeSpan.Seconds is only the seconds component, so a gap of 1
-                                // minute 0.5 s does not break the line. A gap must have a seconds
-                                // part of 2 or more to insert a break.
-                                if (timeDiff.Seconds > 1)
+                                // A gap of two seconds or more breaks the line.
+                                if (timeDiff.TotalSeconds >= 2)
                                 {
                                     compressionSeries.Points.Add(DataPoint.Undefined);
 
@@ -387,9 +385,9 @@ namespace ArmReporting.Helpers.DataProcessors
                             currentCpCount++;
 
 
-                            // This compares the colour of the series being filled. Right after a
-                            // type change, that may still be the previous type's colour.
-                            if (compressionSeries.Color == colorProtocol)
+                            // The current type's colour, which the series being filled takes
+                            // on only after this message.
+                            if (compColor == colorProtocol)
                                 currentCprCount++;
 
                             pauseSeries.Color = OxyColors.Purple;
@@ -402,9 +400,9 @@ namespace ArmReporting.Helpers.DataProcessors
                         double cp_y = item.Stroke_end_pos;
                         double cp_x = item.Stroke_start;
 
-                        // Depth per message, recorded for every message in the loop, including
-                        // those with no stroke.
-                        compressionDepths.Add(((item.Stroke_start - item.Stroke_down_position) * mmmultiplier * -1) - item.Stroke_flex_mils);
+                        // Depth per stroke; messages with no stroke add none.
+                        if (avgMs > 0)
+                            compressionDepths.Add(((item.Stroke_start - item.Stroke_down_position) * mmmultiplier * -1) - item.Stroke_flex_mils);
                         System.Console.WriteLine($"Stroke Start: {item.Stroke_start * mmmultiplier} Stroke Down Pos: {item.Stroke_down_position * mmmultiplier}" +
                             $" Flex mils {item.Stroke_flex_mils} " +
                             $"Stroke End Pos: {item.Stroke_end_pos * mmmultiplier} Stroke " +
