@@ -13,6 +13,7 @@ using ArmAPI.ArmCore;
 using ARMFormsCtlLibrary;
 using ARMCommonUtils;
 using System.Drawing.Drawing2D;
+using System.Globalization;
 
 namespace ARMFormsCtlLibrary
 {
@@ -726,12 +727,12 @@ namespace ARMFormsCtlLibrary
             UpdateStatus("Device Connected");
             stateDeviceConnected = true;
 
-            // The version string is parsed as a number. Anything that fails to parse, such as
-            // "1.2.3", counts as incompatible, as does anything 3.0 or higher. For example, "2.1"
-            // is accepted and "3.0" is rejected.
+            // The version string is parsed as a number with a point for the decimals, whatever the
+            // PC's culture. Anything that fails to parse, such as "1.2.3", counts as incompatible,
+            // as does anything 3.0 or higher. For example, "2.1" is accepted and "3.0" is rejected.
             try
             {
-                float ver = Convert.ToSingle(Device.UnitSoftwareVersion);
+                float ver = Convert.ToSingle(Device.UnitSoftwareVersion, CultureInfo.InvariantCulture);
                 if (ver >= 3.0)
                 {
                     DisconnectBadUnit();

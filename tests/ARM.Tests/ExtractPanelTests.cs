@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -139,13 +140,19 @@ namespace ARM.Tests
         [Fact]
         public void AUnitIsFoundShownAndDownloadedIntoTheEventsWithItsServiceErrors()
         {
+            // On a PC whose culture writes decimals with a comma (every thread's); the unit's
+            // version is "1.4".
+            CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("de-DE");
             using (new StandInUnit("usb", "COM51", SampleUnit()))
             {
                 var errors = new List<string>();
                 using (Answer(f =>
                 {
                     if (!(f is FormDeviceError))
+                    {
+                        Press(f, DialogResult.OK);
                         return;
+                    }
                     errors.AddRange(Find<ListView>(f, "listErrors").Items.Cast<ListViewItem>().Select(i => i.SubItems[1].Text + " " + i.SubItems[2].Text));
                     Press(f, DialogResult.OK);
                 }))
@@ -169,6 +176,7 @@ namespace ARM.Tests
                     finally
                     {
                         form.Close();
+                        CultureInfo.DefaultThreadCurrentCulture = null;
                     }
                 }
             }
