@@ -604,8 +604,10 @@ namespace ARMFormsCtlLibrary
                     return;
 
                 // The file is deleted before the row is removed. If File.Delete throws, the row
-                // stays and the error is shown.
+                // stays and the error is shown. The path leaves the listed reports too, so a later
+                // filter does not list it again.
                 File.Delete(item.ReportName);
+                reportDirs.Remove(item.ReportName);
                 objLVReport.RemoveObject(item);
             }
             catch (Exception ex)

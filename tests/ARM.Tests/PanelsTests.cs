@@ -238,6 +238,10 @@ namespace ARM.Tests
             Click(reportTools, "tsbtnTrash");
             Assert.False(File.Exists(item.ReportName));
             Assert.Equal(0, reports.Items.Count);
+
+            // Nor is it listed again under its serial.
+            ((ToolStripComboBox)reportTools.Items["tscomboSerNums"]).SelectedItem = Serial;
+            Assert.Equal(0, reports.Items.Count);
         }
 
         [Fact]
