@@ -787,8 +787,9 @@ namespace ARMFormsCtlLibrary
             UpdateStatus("Device Connected - Beginning Extraction");
 
             // Flags are cleared before retrieval, so completions from an earlier run cannot count
-            // toward this one.
+            // toward this one, and failures of this download are reported after an earlier cancel.
             ResetCollectedFlags();
+            downloadCancelled = false;
             Image imgCancel = ARMFormsCtlLibrary.Properties.Resources.cancel;
             tsbtnDownload.ToolTipText = "Cancel Download";
             tsbtnDownload.Image = imgCancel;
