@@ -413,9 +413,11 @@ namespace ARMFormsCtlLibrary
             Collector.OnUpdateDeviceConnected -= new ARMCollector.UpdateDeviceConnected(Collector_OnUpdateDeviceConnected);
             Collector.OnUpdateDeviceDisconnected -= new ARMCollector.UpdateDeviceDisconnected(Collector_OnUpdateDeviceDisconnected);
             Collector.OnUpdateDownloadProgress -= new ARMCollector.UpdateDownloadProgress(Collector_OnUpdateDownloadProgress);
+            Collector.OnUpdateRetrievalStarted -= new ARMCollector.UpdateRetrievalStarted(Collector_OnUpdateRetrievalStarted);
             Collector.OnUpdateConfigFileCompleted -= new ARMCollector.UpdateConfigFileCompleted(Collector_OnUpdateConfigFileCompleted);
             Collector.OnUpdateLogFileCompleted -= new ARMCollector.UpdateLogFileCompleted(Collector_OnUpdateLogFileCompleted);
             Collector.OnUpdateHistoryFileCompleted -= new ARMCollector.UpdateHistoryFileCompleted(Collector_OnUpdateHistoryFileCompleted);
+            Collector.OnUpdateFileProgress -= new ARMCollector.UpdateFileProgress(Collector_OnUpdateFileProgress);
         }
 
         #endregion
