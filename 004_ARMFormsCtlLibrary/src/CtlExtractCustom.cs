@@ -991,9 +991,13 @@ namespace ARMFormsCtlLibrary
             FormDeviceName dlg = new FormDeviceName(Cursor.Position.X, Cursor.Position.Y);
             dlg.CurrentName = Collector.Device.DeviceName;
             if (dlg.ShowDialog() == DialogResult.Cancel)
+            {
+                dlg.Dispose();
                 return;
+            }
 
             string newName = dlg.NewName;
+            dlg.Dispose();
             if (Collector.Device.SetDeviceName(newName))
             {
                 lblDeviceName.Text = newName;
@@ -1078,6 +1082,7 @@ namespace ARMFormsCtlLibrary
                 Collector.WorkingDirectory = this.WorkingDirectory;
                 SendUpdateWorkingDirChanged(WorkingDirectory);
             }
+            folderBrowserDialog1.Dispose();
             UpdateCollectAndSearchState(true);
         }
 
@@ -1087,6 +1092,7 @@ namespace ARMFormsCtlLibrary
             UpdateCollectAndSearchState(false);
             form.BTPairings = this.BTPairings;
             form.ShowDialog();
+            form.Dispose();
             UpdateCollectAndSearchState(true);
         }
 
@@ -1100,6 +1106,7 @@ namespace ARMFormsCtlLibrary
             form.TopMost = true;
             form.StartPosition = FormStartPosition.CenterParent;
             form.ShowDialog();
+            form.Dispose();
         }
 
         private void tsmiCheckForUpdates_Click(object sender, EventArgs e)
@@ -1109,6 +1116,7 @@ namespace ARMFormsCtlLibrary
             form.VersionCheckLink = this.VersionCheckLink;
             form.FileDownloadLink = this.FileDownloadLink;
             form.ShowDialog();
+            form.Dispose();
             UpdateCollectAndSearchState(true);
         }
 
@@ -1118,6 +1126,7 @@ namespace ARMFormsCtlLibrary
             form.VersionCheckLink = this.VersionCheckLink;
             form.FileDownloadLink = this.FileDownloadLink;
             form.ShowDialog();
+            form.Dispose();
         }
 
         private void tsbtnResize_Click(object sender, EventArgs e)
