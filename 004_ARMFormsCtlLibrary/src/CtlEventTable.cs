@@ -789,6 +789,7 @@ namespace ARMFormsCtlLibrary
 
             int borderwidth = 3;
             g.DrawRectangle(myPen, new Rectangle(objLV.Location.X - borderwidth, objLV.Location.Y - borderwidth, objLV.Width + borderwidth, objLV.Height + borderwidth));
+            myPen.Dispose();
         }
 
         private void tscomboSerNum_Paint(object sender, PaintEventArgs e)

@@ -724,6 +724,7 @@ namespace ARMFormsCtlLibrary
             g.DrawRectangle(borderPen, 
                 new Rectangle(objLVReport.Location.X - borderThickness, objLVReport.Location.Y - borderThickness,
                 objLVReport.Width + borderThickness, objLVReport.Height + borderThickness));
+            borderPen.Dispose();
         }
 
         #region Component Designer generated code
