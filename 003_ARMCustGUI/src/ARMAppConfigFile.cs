@@ -18,7 +18,7 @@ namespace ARMCustGUI {
             ARMAppConfig cfg = null;
             try {
                 XmlSerializer ser = new XmlSerializer(typeof(ARMAppConfig));
-                using (FileStream fs = new FileStream(filename, FileMode.Open)) {
+                using (FileStream fs = new FileStream(filename, FileMode.Open, FileAccess.Read)) {
                     cfg = (ARMAppConfig)ser.Deserialize(fs);
                 }
             } catch { }
