@@ -13,6 +13,7 @@ using ArmAPI.ArmCore;
 using ARMFormsCtlLibrary;
 using ARMCommonUtils;
 using System.Drawing.Drawing2D;
+using System.Globalization;
 
 namespace ARMFormsCtlLibrary
 {
@@ -412,9 +413,11 @@ namespace ARMFormsCtlLibrary
             Collector.OnUpdateDeviceConnected -= new ARMCollector.UpdateDeviceConnected(Collector_OnUpdateDeviceConnected);
             Collector.OnUpdateDeviceDisconnected -= new ARMCollector.UpdateDeviceDisconnected(Collector_OnUpdateDeviceDisconnected);
             Collector.OnUpdateDownloadProgress -= new ARMCollector.UpdateDownloadProgress(Collector_OnUpdateDownloadProgress);
+            Collector.OnUpdateRetrievalStarted -= new ARMCollector.UpdateRetrievalStarted(Collector_OnUpdateRetrievalStarted);
             Collector.OnUpdateConfigFileCompleted -= new ARMCollector.UpdateConfigFileCompleted(Collector_OnUpdateConfigFileCompleted);
             Collector.OnUpdateLogFileCompleted -= new ARMCollector.UpdateLogFileCompleted(Collector_OnUpdateLogFileCompleted);
             Collector.OnUpdateHistoryFileCompleted -= new ARMCollector.UpdateHistoryFileCompleted(Collector_OnUpdateHistoryFileCompleted);
+            Collector.OnUpdateFileProgress -= new ARMCollector.UpdateFileProgress(Collector_OnUpdateFileProgress);
         }
 
         #endregion
@@ -726,12 +729,12 @@ namespace ARMFormsCtlLibrary
             UpdateStatus("Device Connected");
             stateDeviceConnected = true;
 
-            // The version string is parsed as a number. Anything that fails to parse, such as
-            // "1.2.3", counts as incompatible, as does anything 3.0 or higher. For example, "2.1"
-            // is accepted and "3.0" is rejected.
+            // The version string is parsed as a number with a point for the decimals, whatever the
+            // PC's culture. Anything that fails to parse, such as "1.2.3", counts as incompatible,
+            // as does anything 3.0 or higher. For example, "2.1" is accepted and "3.0" is rejected.
             try
             {
-                float ver = Convert.ToSingle(Device.UnitSoftwareVersion);
+                float ver = Convert.ToSingle(Device.UnitSoftwareVersion, CultureInfo.InvariantCulture);
                 if (ver >= 3.0)
                 {
                     DisconnectBadUnit();
@@ -786,8 +789,9 @@ namespace ARMFormsCtlLibrary
             UpdateStatus("Device Connected - Beginning Extraction");
 
             // Flags are cleared before retrieval, so completions from an earlier run cannot count
-            // toward this one.
+            // toward this one, and failures of this download are reported after an earlier cancel.
             ResetCollectedFlags();
+            downloadCancelled = false;
             Image imgCancel = ARMFormsCtlLibrary.Properties.Resources.cancel;
             tsbtnDownload.ToolTipText = "Cancel Download";
             tsbtnDownload.Image = imgCancel;
@@ -987,9 +991,13 @@ namespace ARMFormsCtlLibrary
             FormDeviceName dlg = new FormDeviceName(Cursor.Position.X, Cursor.Position.Y);
             dlg.CurrentName = Collector.Device.DeviceName;
             if (dlg.ShowDialog() == DialogResult.Cancel)
+            {
+                dlg.Dispose();
                 return;
+            }
 
             string newName = dlg.NewName;
+            dlg.Dispose();
             if (Collector.Device.SetDeviceName(newName))
             {
                 lblDeviceName.Text = newName;
@@ -1074,6 +1082,7 @@ namespace ARMFormsCtlLibrary
                 Collector.WorkingDirectory = this.WorkingDirectory;
                 SendUpdateWorkingDirChanged(WorkingDirectory);
             }
+            folderBrowserDialog1.Dispose();
             UpdateCollectAndSearchState(true);
         }
 
@@ -1083,6 +1092,7 @@ namespace ARMFormsCtlLibrary
             UpdateCollectAndSearchState(false);
             form.BTPairings = this.BTPairings;
             form.ShowDialog();
+            form.Dispose();
             UpdateCollectAndSearchState(true);
         }
 
@@ -1096,6 +1106,7 @@ namespace ARMFormsCtlLibrary
             form.TopMost = true;
             form.StartPosition = FormStartPosition.CenterParent;
             form.ShowDialog();
+            form.Dispose();
         }
 
         private void tsmiCheckForUpdates_Click(object sender, EventArgs e)
@@ -1105,6 +1116,7 @@ namespace ARMFormsCtlLibrary
             form.VersionCheckLink = this.VersionCheckLink;
             form.FileDownloadLink = this.FileDownloadLink;
             form.ShowDialog();
+            form.Dispose();
             UpdateCollectAndSearchState(true);
         }
 
@@ -1114,6 +1126,7 @@ namespace ARMFormsCtlLibrary
             form.VersionCheckLink = this.VersionCheckLink;
             form.FileDownloadLink = this.FileDownloadLink;
             form.ShowDialog();
+            form.Dispose();
         }
 
         private void tsbtnResize_Click(object sender, EventArgs e)
