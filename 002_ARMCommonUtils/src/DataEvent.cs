@@ -236,16 +236,15 @@ namespace ARMCommonUtils
             List<DataTag> TempTagList = new List<DataTag>();
             if (_dataTag == null)
             {
-                TempTagList = TagList;
+                TempTagList = new List<DataTag>(TagList);
             }
             else
             {
                 // Any argument other than a List<DataTag> throws InvalidCastException here.
                 TempTagList = (List<DataTag>)_dataTag;
             }
-            // RemoveAll changes the list it is given, not a copy. With no argument this is TagList
-            // itself, so the AC_PLUGGED_IN tags are gone from the event for every later call, and
-            // a WallAdapterCount run afterwards returns 0.
+            // RemoveAll changes the list it is given. With no argument this is a copy of TagList,
+            // so the event keeps its AC_PLUGGED_IN tags for WallAdapterCount.
             TempTagList.RemoveAll(tag => tag.dataName == "AC_PLUGGED_IN");
 
             #region Reviews header and data values from list
@@ -368,7 +367,7 @@ namespace ARMCommonUtils
                     case "BATTERY_UNPLUGGED":
                         edittedCompTags.Add(tag);
                         break;
-                    case "BATTERY_PLUGGED":
+                    case "BATTERY_PLUGGED_IN":
                         edittedCompTags.Add(tag);
                         break;
                 }
@@ -965,6 +964,9 @@ namespace ARMCommonUtils
                             break;
                     }
                 }
+                // The last group has no TIMESTAMP tag after it to close it, so it is added here.
+                if (raw.timestamp != DateTime.MinValue)
+                { dataPoints.Add(raw); }
             }
 
             // Only points that received at least one numeric reading are returned; dataPoints

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using ARMCommonUtils;
 using ArmReporting;
 using Xunit;
 
@@ -95,6 +96,21 @@ namespace ARM.Tests
             Assert.Equal("MOTOR OVERCURRENT", err.error);
             Assert.True(err.requiresService);
             Assert.Equal(new DateTime(2026, 11, 28, 9, 10, 19), err.timestamp);
+        }
+
+        [Fact]
+        public void EventsKeepTheirLastGraphPointBatteryInsertionAndWallAdapter()
+        {
+            var lm = new LogManager();
+            Assert.True(lm.LoadAllFiles(Path.GetFullPath(Path.Combine("Data", SampleUnit.Name + ".rmc"))));
+            // One graph point for each of the rescue's 220 stroke timestamps, the last one too.
+            Assert.Equal(220, lm.LogData.dataCollection[1].FormatGraphData().Count);
+
+            // The history's first event: the battery taken out and put back, then the wall adapter.
+            var power = lm.HistoryData.dataCollection[0];
+            Assert.Equal(new[] { "BATTERY_UNPLUGGED", "BATTERY_PLUGGED_IN" }, power.historyDataPoints.Select(h => h.Item2));
+            power.TagList2StringList();
+            Assert.Contains(power.TagList, t => t.dataName == "AC_PLUGGED_IN");
         }
 
         [Fact]
