@@ -225,7 +225,7 @@ namespace ARMCommonUtils
             XmlDocument doc = new XmlDocument();
             // A missing resource gives a null stream, so Load throws and the user is asked for the
             // file instead.
-            Stream _stream = System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream("ARMCommonUtils." + strFileName);
+            using Stream _stream = System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream("ARMCommonUtils." + strFileName);
 
             try
             {
@@ -320,7 +320,7 @@ namespace ARMCommonUtils
                 // Second pass: matching uses Contains, so any element whose name is a substring of
                 // an entry's Type is taken as that entry's struct. An element named "Cfg" would
                 // match every Type containing "Cfg". If two top-level entries reference the same
-                // struct, its members are added twice under the same keys and Add throws.
+                // struct, its members are stored once, under the same keys.
                 foreach (KeyValuePair<string, RmcDataDefinition> _kvp in velralorConfigDataTypeDef)
                 {
                     foreach (XmlNode _n in _armConfigFormatNode.ChildNodes)
@@ -365,12 +365,12 @@ namespace ARMCommonUtils
                             }
 
 
-                            // Members of one struct are told apart only by offset. Two members
-                            // with the same element name and offset collide and Add throws.
-                            _structDefs.Add(string.Format("{0}-{1}",_n.Name,_offset), new RmcDataDefinition(_tagName,
+                            // Members of one struct are told apart only by offset. A second entry
+                            // of the same struct writes the same members again under the same keys.
+                            _structDefs[string.Format("{0}-{1}",_n.Name,_offset)] = new RmcDataDefinition(_tagName,
                                 _type,
                                 _size,
-                                _offset));
+                                _offset);
                         }
                     }
 
@@ -521,7 +521,7 @@ namespace ARMCommonUtils
 
 
         /// <summary>
-        /// Error key is the module code and error code combined as (modulecode)(errorcode) in decimal, i.e. module code 1 and error code 4 give 14
+        /// Error key is the module code in the upper 16 bits and the error code in the lower 16, i.e. module code 1 and error code 4 give 0x10004
         /// </summary>
         public int GetErrorKey(int moduleCode, int errorCode)
         {
@@ -529,10 +529,9 @@ namespace ARMCommonUtils
             if (moduleCode < 0 || errorCode < 0)
                 return 0;
 
-            // Digits are joined in decimal, so different pairs can share a key: (1, 14) and (11,
-            // 4) both give 114. A joined value above int.MaxValue, such as 32767 with 32767,
-            // throws OverflowException.
-            return Convert.ToInt32(string.Format("{0}{1}", moduleCode.ToString(), errorCode.ToString()));
+            // Each code keeps its own half, so different pairs never share a key: (1, 14) gives
+            // 0x1000E and (11, 4) gives 0xB0004. The codes read from the XML are 16-bit.
+            return (moduleCode << 16) + errorCode;
         }
 
         /// <summary>
@@ -560,7 +559,7 @@ namespace ARMCommonUtils
                     _damModuleIdErrorId = _dt.GetDataValue();
                     // Layout of the 16-bit value: bit 15 is severity, bits 14-13 mode, bits 12-8
                     // module id (0-31), bits 7-0 error id. For example, 0xA305 gives severity 1,
-                    // mode 1, module 3, error 5 and key 35. Severity is not masked, so any bits
+                    // mode 1, module 3, error 5 and key 0x30005. Severity is not masked, so any bits
                     // above 15 end up in it.
                     _damSeverity = _damModuleIdErrorId >> 15; //Extract severity bit
                     _damMode = (_damModuleIdErrorId >> 13) & 0x3; //Extract mode bit
@@ -591,8 +590,8 @@ namespace ARMCommonUtils
                             _err.timestamp = _dt.GetDateTimeValue();
                             _err.rawErrorValue = _damModuleIdErrorId;
 
-                            // The service table is looked up with the same decimal joining as
-                            // GetErrorKey, as a string, e.g. "35".
+                            // The service table is looked up by module and error code joined in
+                            // decimal, as a string, e.g. "35".
                             if (_err.serviceRescueLookupTable.ContainsKey(_err.moduleCode.ToString() + _err.errorCode.ToString()))
                             {
                                 _err.requiresService = true;
@@ -604,7 +603,7 @@ namespace ARMCommonUtils
                         else // check if the module exists at least ,then we only need to display the raw error value
                         {
                             // A module's error-0 entry serves as its name row, e.g. module 3 looks
-                            // up key 30.
+                            // up the key of (3, 0).
                             _key = GetErrorKey((int)_damModuleId, 0);
 
                             if(velralorErrorTypeDef.ContainsKey(_key))

@@ -114,6 +114,18 @@ namespace ARM.Tests
         }
 
         [Fact]
+        public void AnErrorIsNamedAfterItsOwnModule()
+        {
+            // A power error with no text of its own (module 2, error 4).
+            var tag = new DataTag("ERROR") { dataType = "decimal" };
+            tag.SetDataValue(0x8204);
+            var ev = new DataEvent();
+            ev.AddToTagList(tag);
+            ev.EventCompleteAnalysis(new Definitions());
+            Assert.Equal("POWER", Assert.Single(ev.errors).moduleName);
+        }
+
+        [Fact]
         public void SameEventInTwoFilesKeepsTheEarlierFile()
         {
             string work = SampleUnit.MakeWorkingDir("twofiles");
