@@ -311,8 +311,8 @@ namespace ARMCommonUtils
             {
                 return null;
             }
-            // Written as ASCII, where each character outside that range becomes '?'.
-            return Encoding.ASCII.GetBytes(this.DeviceName);
+            // Written as UTF-8, the encoding SetDeviceName reads.
+            return Encoding.UTF8.GetBytes(this.DeviceName);
         }
 
         #endregion

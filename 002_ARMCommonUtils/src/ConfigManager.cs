@@ -531,6 +531,7 @@ namespace ARMCommonUtils
 
                 case ConfigCTAG.CTAG_MODEL_NUMBER:
                     activeConfig.SetModelNumber(bytes);
+                    ModelNumber = (UInt32)activeConfig.ModelNumber;
                     break;
 
                 case ConfigCTAG.CTAG_MECHANICAL:
@@ -679,10 +680,10 @@ namespace ARMCommonUtils
 
         private void SetProtocol()
         {
-            // Major 1 reads the ARM1 fields; any other major reads ARM2. CompressionDepth and
-            // CompressionDuration exist only in the ARM1 block, so on the ARM2 path they keep
-            // their earlier values.
-            if (CodeVersion.Major == 1)
+            // Active ARM1 content (SetVersion or LoadConfig chose it) reads the ARM1 fields; ARM2
+            // content reads ARM2. CompressionDepth and CompressionDuration exist only in the ARM1
+            // block, so on the ARM2 path they keep their earlier values.
+            if (activeConfig.GetType() == typeof(ConfigArm1Content))
             {
                 BreathsDuration = arm1Config.ProtocolCfg.breaths_duration;
                 BreathsPerCycle = arm1Config.ProtocolCfg.breaths_per_cycle;
@@ -752,7 +753,7 @@ namespace ARMCommonUtils
 
         private void SetMotorConfig()
         {
-            if (CodeVersion.Major == 1)
+            if (activeConfig.GetType() == typeof(ConfigArm1Content))
             {
                 StrokesLimit = arm1Config.MotorCfg.service_strokes_limit;
                 CoastCountLimit = arm1Config.MotorCfg.coast_count_limit;
@@ -820,7 +821,7 @@ namespace ARMCommonUtils
 
         private void SetMechConfig()
         {
-            if (CodeVersion.Major == 2)
+            if (activeConfig.GetType() == typeof(ConfigArm2Content))
             {
                 ReferencePositionArm2 = arm2Config.MechCalCfg.reference_position;
                 CupDistanceCorrection_mils = arm2Config.MechCalCfg.cup_distance_correction_mils;
@@ -1096,12 +1097,20 @@ namespace ARMCommonUtils
         }
 
         /// <summary>
-        /// Refreshes properties from activeConfig after a load. Only ConfigVersion and these groups
-        /// are refreshed; charger, ADC limits, names and dates keep their previous property values.
+        /// Refreshes properties from activeConfig after a load: ConfigVersion, the unit's info and
+        /// every group, so that a save after the load writes the loaded values back.
         /// </summary>
         private void InitConfigs()
         {
             ConfigVersion = activeConfig.CfgVersion;
+            DeviceSerialNumber = activeConfig.SerialNumber;
+            ModelNumber = (UInt32)activeConfig.ModelNumber;
+            MfgDate = activeConfig.MfgDate;
+            MaintenanceDate = activeConfig.MaintDate;
+            DeviceName = activeConfig.DeviceName;
+            BluetoothInfo = activeConfig.BluetoothInfo;
+            SetADCLimits();
+            SetCharger();
             SetFlexCompConfig();
             SetMechConfig();
             SetMotorConfig();
@@ -1138,7 +1147,7 @@ namespace ARMCommonUtils
                     return false;
 
                 var reader = new XmlSerializer(t);
-                var file = new FileStream(filename, FileMode.Open);
+                using var file = new FileStream(filename, FileMode.Open);
                 if (t == typeof(ConfigArm1Content))
                 {
                     activeConfig = (ConfigArm1Content)reader.Deserialize(file);
@@ -1154,8 +1163,8 @@ namespace ARMCommonUtils
 
 
                 file.Close();
-                // Loading does not change CodeVersion. The helpers called by InitConfigs still
-                // choose ARM1 or ARM2 fields by it.
+                // Loading does not change CodeVersion. The helpers called by InitConfigs choose
+                // ARM1 or ARM2 fields by the loaded content's type.
                 InitConfigs();
             }
             catch

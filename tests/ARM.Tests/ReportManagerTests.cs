@@ -84,6 +84,26 @@ namespace ARM.Tests
             Assert.Equal(100, back.CompressionsRate);
             Assert.Equal(2100, back.CompressionDepth);
             Assert.Equal(2000000u, back.StrokesLimit);
+            Assert.Equal(1000, back.CurrentConfig.ModelNumber);
+            // Saved again after the load, the file keeps every value.
+            Assert.True(back.SaveConfigXML(xml + ".again"));
+            Assert.Equal(File.ReadAllText(xml), File.ReadAllText(xml + ".again"));
+
+            // A unit name outside ASCII is written back as the unit gave it.
+            byte[] name = System.Text.Encoding.UTF8.GetBytes("SAUVETAGE Nº2");
+            cfg.SetConfig(ConfigCTAG.CTAG_UNIT_NAME, name);
+            Assert.Equal(name, cfg.GetConfig(ConfigCTAG.CTAG_UNIT_NAME));
+
+            // A version 2 unit's file, loaded before any unit's version is known.
+            var arm2 = new ConfigManager();
+            arm2.SetVersion("2.01.00");
+            arm2.CompressionsRate = 110;
+            arm2.StrokesLimit = 1500000;
+            Assert.True(arm2.SaveConfigXML(xml));
+            back = new ConfigManager();
+            Assert.True(back.LoadConfig(xml));
+            Assert.Equal(110, back.CompressionsRate);
+            Assert.Equal(1500000u, back.StrokesLimit);
         }
     }
 }
