@@ -14,7 +14,7 @@ namespace ARMCommonUtils
         public CommonUtils() { }
 
         /// <summary>
-        /// Scratch buffer for ConvertArrayToInt; each call overwrites it.
+        /// Scratch buffer for ConvertArrayToInt; each call overwrites it under a lock on it.
         /// </summary>
         private static int[] buffSD = new int[4];
 
@@ -78,9 +78,13 @@ namespace ARMCommonUtils
                 return value;
             }
 
-            // Array.Copy widens each byte into an int slot of the shared buffer.
-            Array.Copy(data, startindex, buffSD, 0, 4);
-            value = buffSD[0] + (buffSD[1] << 8) + (buffSD[2] << 16) + (buffSD[3] << 24);
+            // Array.Copy widens each byte into an int slot of the shared buffer, held by one
+            // caller at a time.
+            lock (buffSD)
+            {
+                Array.Copy(data, startindex, buffSD, 0, 4);
+                value = buffSD[0] + (buffSD[1] << 8) + (buffSD[2] << 16) + (buffSD[3] << 24);
+            }
 
             return value;
         }
@@ -160,7 +164,7 @@ namespace ARMCommonUtils
             byte[] bytes = new byte[size];
 
             IntPtr pTemp = Marshal.AllocHGlobal(size);
-            Marshal.StructureToPtr(p, pTemp, true);
+            Marshal.StructureToPtr(p, pTemp, false);
             Marshal.Copy(pTemp, bytes, 0, size);
             Marshal.FreeHGlobal(pTemp);
 

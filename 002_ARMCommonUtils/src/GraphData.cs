@@ -130,7 +130,8 @@ namespace ARMCommonUtils
         public double Stroke_data_4 { set { stroke_data_4 = value; } get { return stroke_data_4; } }
 
         /// <summary>
-        /// Mils and millivolt values are divided by 1000 when read. For example, 3300 reads as 3.3.
+        /// Mils, millivolt and milliamp values are divided by 1000 when read. For example, 3300
+        /// reads as 3.3.
         /// </summary>
         public double Stroke_decomp_mils { set { stroke_decomp_mils = value; } get { return Translate_mils(stroke_decomp_mils); } }
 
@@ -142,7 +143,7 @@ namespace ARMCommonUtils
 
         public double Stroke_hold_pvdd { set { stroke_hold_pvdd = value; } get { return Translate_mV(stroke_hold_pvdd); } }
 
-        public double Stroke_hold_current { set { stroke_hold_current = value; } get { return Translate_PistonDistance(stroke_hold_current); } }
+        public double Stroke_hold_current { set { stroke_hold_current = value; } get { return Translate_mV(stroke_hold_current); } }
 
         public double Pvdd { set { pvdd = value; } get { return Translate_mV(pvdd); } }
 
