@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using ARMCommonUtils;
 using ArmReporting;
 using Xunit;
 
@@ -122,6 +123,33 @@ namespace ARM.Tests
             var events = new LogManager { LogFiles = rm.CurrentDataFiles }.GetEvents(SampleUnit.Serial);
             Assert.Equal(new[] { RescueDay, ErrorDay }, events.Select(e => e.EventDate));
             Assert.All(events, e => Assert.Equal(SampleUnit.Serial, e.SerialNumber));
+        }
+
+        [Fact]
+        public void EventsKeepTheirLastGraphPointBatteryInsertionAndWallAdapter()
+        {
+            var lm = new LogManager();
+            Assert.True(lm.LoadAllFiles(Path.GetFullPath(Path.Combine("Data", SampleUnit.Name + ".rmc"))));
+            // One graph point for each of the rescue's 220 stroke timestamps, the last one too.
+            Assert.Equal(220, lm.LogData.dataCollection[1].FormatGraphData().Count);
+
+            // The history's first event: the battery taken out and put back, then the wall adapter.
+            var power = lm.HistoryData.dataCollection[0];
+            Assert.Equal(new[] { "BATTERY_UNPLUGGED", "BATTERY_PLUGGED_IN" }, power.historyDataPoints.Select(h => h.Item2));
+            power.TagList2StringList();
+            Assert.Contains(power.TagList, t => t.dataName == "AC_PLUGGED_IN");
+        }
+
+        [Fact]
+        public void AnErrorIsNamedAfterItsOwnModule()
+        {
+            // A power error with no text of its own (module 2, error 4).
+            var tag = new DataTag("ERROR") { dataType = "decimal" };
+            tag.SetDataValue(0x8204);
+            var ev = new DataEvent();
+            ev.AddToTagList(tag);
+            ev.EventCompleteAnalysis(new Definitions());
+            Assert.Equal("POWER", Assert.Single(ev.errors).moduleName);
         }
 
         [Fact]
