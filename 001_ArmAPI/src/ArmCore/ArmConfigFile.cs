@@ -111,10 +111,10 @@ namespace ArmAPI.ArmCore
                 if (fileRMC != "")
                 {
                     file = fileRMC;
-                    // Replace changes every ".rmc" in the path, including any in a directory name,
-                    // not just the extension.
-                    historyfile = file.Replace(".rmc", ".rmh");
-                    loggerfile = file.Replace(".rmc", ".rml");
+                    // Only the extension changes, whatever its case, so neither name can be the
+                    // config file itself.
+                    historyfile = Path.ChangeExtension(file, ".rmh");
+                    loggerfile = Path.ChangeExtension(file, ".rml");
                     // Rewrites the header and config first, because WriteConfigFile overwrites the
                     // file and would erase the sections appended below.
                     WriteConfigFile();
@@ -302,9 +302,10 @@ namespace ArmAPI.ArmCore
                 SWBuildDate = creationTime.ToString("MM/dd/yyyy hh:mm:ss tt");
 
                 Filename = fileRMC;
+                StreamWriter writer = null;
                 try
                 {
-                    var writer = new StreamWriter(Filename, false);
+                    writer = new StreamWriter(Filename, false);
                     string software_version = SoftwareVersion;
                     string buildDate = SWBuildDate;
                     writer.WriteLine("[Device]");
@@ -331,7 +332,11 @@ namespace ArmAPI.ArmCore
                 }
                 catch (Exception)
                 {
-
+                    // The file is released, and the failure reaches the Finish methods, which then
+                    // report it.
+                    if (writer != null)
+                        writer.Close();
+                    throw;
                 }
             }
         }
