@@ -197,6 +197,33 @@ namespace ARM.Tests
         }
 
         [Fact]
+        public void OnlyPairedUnitsAreListedAndAnEntryNamingNoPortIsPassedOver()
+        {
+            // A paired headset, and an entry of the unit's own that names no port.
+            string headset = Path.Combine(StandInUnit.Registry, "headset.pnp"), peripheral = Path.Combine(StandInUnit.Registry, "COM60-device.pnp");
+            string paired = Path.Combine(StandInUnit.Registry, "paired"), pid = "Pid=" + System.Diagnostics.Process.GetCurrentProcess().Id;
+            File.WriteAllLines(headset, new[] { "Caption=Headset", "BluetoothAddress=001122334455", "BluetoothName=Headset", pid });
+            File.AppendAllText(paired, "001122334455\n");
+            try
+            {
+                var bt = new BluetoothManager();
+                Assert.False(bt.ScanArmInRangeSynch());
+                using (new StandInUnit("bt", "COM60"))
+                {
+                    File.WriteAllLines(peripheral, new[] { "Caption=Bluetooth Peripheral Device", @"DeviceID=BTHENUM\DEV_0080E1000060\7&1A2B3C4D&0&BLUETOOTHDEVICE_0080E1000060", pid });
+                    Assert.True(bt.ScanArmInRangeSynch());
+                    Assert.Equal("COM60", bt.BluetoothComports["0080E1000060"]);
+                }
+            }
+            finally
+            {
+                File.Delete(headset);
+                File.Delete(peripheral);
+                File.WriteAllLines(paired, File.ReadAllLines(paired).Where(a => a != "001122334455"));
+            }
+        }
+
+        [Fact]
         public void ANewNameAndClockAreReadBackFromTheUnit()
         {
             using (new StandInUnit("usb", "COM46"))

@@ -26,13 +26,14 @@ namespace ArmAPI.ArmCore
 
         public BluetoothManager()
         {
+            // The lists come first, so they exist even where no Bluetooth radio works.
+            BluetoothComports = new Dictionary<string, string>();
+            BluetoothAddresses = new List<BluetoothAddress>();
+            FoundDevices = new List<BluetoothDeviceInfo>();
             try
             {
                 client = new BluetoothClient();
                 IsActive = true;
-                BluetoothComports = new Dictionary<string, string>();
-                BluetoothAddresses = new List<BluetoothAddress>();
-                FoundDevices = new List<BluetoothDeviceInfo>();
             }
             catch (Exception exception)
             {
@@ -46,6 +47,8 @@ namespace ArmAPI.ArmCore
         {
             try
             {
+                if (client != null)
+                    client.Dispose();
                 client = new BluetoothClient();
                 IsActive = true;
             }
@@ -58,13 +61,13 @@ namespace ArmAPI.ArmCore
         }
         public bool ScanArmInRangeSynch()
         {
+            if (!IsActive) return false;
             // Only lists already-paired devices; it does not scan.
             var pairedDevices = client.PairedDevices;
             BluetoothComports.Clear();
             BluetoothAddresses.Clear();
 
-            // Returns true whenever any device is paired, even if none of them is named "RMU
-            // Data".
+            // Returns true only when a paired device is named "RMU Data".
             if (pairedDevices.Count() > 0)
             {
                 foreach (var device in pairedDevices)
@@ -83,7 +86,7 @@ namespace ArmAPI.ArmCore
                     }
                 }
                 SetBluetoothComports();
-                return true;
+                return BluetoothComports.Count > 0;
             }
             else
             {
@@ -104,12 +107,14 @@ namespace ArmAPI.ArmCore
             try // Connnect to the device.
             {
                 // Set the paired serial port to enabled.
-                BluetoothClient dev1 = new BluetoothClient();
-                // A short connection is needed before the serial port service can be enabled on
-                // the device.
-                dev1.Connect(devinfo.DeviceAddress, BluetoothService.SerialPort);
-                devinfo.SetServiceState(BluetoothService.SerialPort, true);
-                dev1.Close();
+                using (BluetoothClient dev1 = new BluetoothClient())
+                {
+                    // A short connection is needed before the serial port service can be enabled
+                    // on the device.
+                    dev1.Connect(devinfo.DeviceAddress, BluetoothService.SerialPort);
+                    devinfo.SetServiceState(BluetoothService.SerialPort, true);
+                    dev1.Close();
+                }
                 Console.WriteLine("Paired Successfully");
             }
             catch (Exception ex)
@@ -128,6 +133,7 @@ namespace ArmAPI.ArmCore
         {
             bool ret = false;
             FoundDevices.Clear();
+            if (!IsActive) return ret;
             List<BluetoothDeviceInfo> devices = client.DiscoverDevices().ToList();
 
 
@@ -155,6 +161,7 @@ namespace ArmAPI.ArmCore
         }
         public async Task ScanDevicesInRange()
         {
+            if (!IsActive) return;
             await Task.Run(() =>
             {
                 List<BluetoothDeviceInfo> devices = client.DiscoverDevices().ToList();
@@ -211,6 +218,9 @@ namespace ArmAPI.ArmCore
                             // Takes the text between the first "(" and the last ")", for example
                             // "COM7" from "Standard Serial over Bluetooth link (COM7)".
                             var lastaddr = caption.LastIndexOf(")") - btaddr;
+                            // An entry of this device that names no port is passed over.
+                            if (btaddr == 0 || lastaddr < 0)
+                                break;
                             string comport = caption.Substring(btaddr, lastaddr);
                             BluetoothComports[deviceaddr] = comport;
                             break;
