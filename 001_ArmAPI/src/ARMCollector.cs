@@ -297,6 +297,8 @@ namespace ArmAPI
 
             if (threadRetrieveData != null && threadRetrieveData.IsAlive)
                 threadRetrieveData.Abort();
+            // The aborted thread cannot clear the flag itself, so the next download could not start.
+            retrievingdata = false;
 
             DisconnectDevice();
 
@@ -326,12 +328,14 @@ namespace ArmAPI
 
         public bool ConnectToDevice(ARMConnectionInfo connInfo)
         {
-            currentInfo = connInfo;
             if (currentARM == null)
                 return SetLastError(CollectorErrors.nullarmdevice);
 
+            // The unit connected now is released with its own connection info before the new one
+            // is taken.
             if (connected)
                 DisconnectDevice();
+            currentInfo = connInfo;
 
             // The unit may still be at a speed set earlier, so the current speed is found before
             // the port is opened.
@@ -769,15 +773,16 @@ namespace ArmAPI
             baudrate = tempDevice.FindDeviceBaudRate();
 
             connInfo.BaudRate = baudrate;
+            // A failed probe releases the port and the unit, so a later connection can open it.
             if (connInfo.BaudRate < 0)
-                return false;
+                return tempDevice.CleanupFailedConnection();
 
             if (!tempDevice.ConnectToDevice(connInfo.COMPort, connInfo.BaudRate, connInfo.IsBluetooth)) return false;
 
             string serial = "";
             if (tempDevice.GetSerialNumber(out serial))
                 connInfo.SerialNumber = serial;
-            else { stopwatch.Stop(); return false; }
+            else { stopwatch.Stop(); return tempDevice.CleanupFailedConnection(); }
 
             if (tempDevice.GetDeviceName(out serial))
                 connInfo.DeviceName = tempDevice.DeviceName;
@@ -828,9 +833,11 @@ namespace ArmAPI
         private List<string> FindPorts()
         {
             List<string> comList = new List<string>();
+            // Built apart and swapped in whole at the end, so a reader on another thread never
+            // sees the list empty or half built, nor changed while it enumerates it.
+            List<ARMConnectionInfo> found = new List<ARMConnectionInfo>();
 
             cleanCOMPorts.Clear();
-            connections.Clear();
 
             ManagementObjectSearcher searcher = new ManagementObjectSearcher("root\\CIMV2",
                 "Select * FROM WIN32_PnPEntity"
@@ -859,7 +866,7 @@ namespace ArmAPI
                             ARMConnectionInfo info = new ARMConnectionInfo();
                             info.COMPort = com;
                             info.ConnectionType = ARMConnectionInfo.CommType.usb;
-                            connections.Add(info);
+                            found.Add(info);
                         }
                     }
                 }
@@ -875,13 +882,14 @@ namespace ArmAPI
                     info.COMPort = item.Value;
                     info.ConnectionType = ARMConnectionInfo.CommType.bluetooth;
                     info.BTIdentification = item.Key;
-                    connections.Add(info);
+                    found.Add(info);
 
                     comList.Add(item.Value + " [Bluetooth]");
                     cleanCOMPorts.Add(item.Value);
                 }
             }
- 
+            connections = found;
+
             return comList;
         }
 

@@ -188,6 +188,67 @@ namespace ARM.Tests
                     string rmc = Directory.GetFiles(Path.Combine(work, "ACC", "Logs", "5012345"), "*.rmc").Single();
                     Assert.Contains("[Log]" + Environment.NewLine + "USER ABORTED OPERATIONS!", File.ReadAllText(rmc));
                     Assert.False(collector.LogCollected);
+
+                    // A file that cannot be written is a failed download too.
+                    Assert.False(collector.Device.GetHistory(Path.Combine(work, "gone", "u.rmh")));
+                    Assert.Contains("[History]" + Environment.NewLine + "ERROR DOWNLOADING HISTORY FILE!", File.ReadAllText(rmc));
+                }
+                finally
+                {
+                    collector.StopCollection();
+                }
+            }
+        }
+
+        [Fact]
+        public void StoppingDuringADownloadReleasesTheUnitStreamingAndTheNextDownloadRuns()
+        {
+            using (var unit = new StandInUnit("usb", "COM58", "--rml", Bytes(TempDir(), "u.rml", 200000)))
+            {
+                var collector = Collect(TempDir(), out var info);
+                try
+                {
+                    var progress = new ManualResetEvent(false);
+                    collector.OnUpdateFileProgress += p => { if (p > 0) progress.Set(); };
+                    Assert.True(collector.RetrieveData());
+                    Assert.True(progress.WaitOne(30000));
+                    Assert.True(collector.StopCollection());
+                    Thread.Sleep(500);
+                    lock (unit.Log)
+                        Assert.Contains("RX 21-13-02-00-01-00", unit.Log.Last(l => l.Contains("RX 21-13-")));
+
+                    Assert.True(collector.ConnectToDevice(info));
+                    Assert.True(collector.RetrieveData());
+                }
+                finally
+                {
+                    collector.StopCollection();
+                }
+            }
+        }
+
+        [Fact]
+        public void TheUnitsListIsNeverSeenEmptyWhileASearchRebuildsIt()
+        {
+            using (new StandInUnit("usb", "COM59"))
+            {
+                var collector = Collect(TempDir(), out var info);
+                try
+                {
+                    int searches = 0;
+                    collector.OnUpdateConnectionInfoChanged += () => searches++;
+                    var search = new Thread(() => { while (searches < 500) collector.ManualFindPorts(); });
+                    search.Start();
+                    try
+                    {
+                        while (search.IsAlive)
+                            Assert.Equal("COM59", collector.Connections.Single().COMPort);
+                    }
+                    finally
+                    {
+                        searches = 500;
+                        search.Join();
+                    }
                 }
                 finally
                 {
@@ -319,6 +380,22 @@ namespace ARM.Tests
                 good[good.Length - 1] ^= 0xFF;
                 line.AnswerNext(good);
                 Assert.False(device.GetSoftwareVersion(out version));
+                device.ClosePort();
+            }
+        }
+
+        [Fact]
+        public void ADeviceOpenedByItsPortNameReadsTheVersionAndStartsAConfigFile()
+        {
+            using (var line = new ScriptedLine("COM61"))
+            {
+                var device = new ARMDevice(line.Port);
+                line.AnswerNext(Reply(0x21, 0x28, 0x03, 0x00, 0x07, 0x17, 0x04));
+                Assert.True(device.GetSoftwareVersion(out string version));
+                Assert.Equal("1.23", version);
+                string rmc = Path.Combine(StandInUnit.Registry, Guid.NewGuid().ToString("N") + ".rmc");
+                Assert.False(device.CreateConfigFile(rmc));
+                Assert.True(File.Exists(rmc));
                 device.ClosePort();
             }
         }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.IO.Ports;
@@ -19,6 +20,8 @@ namespace ARM.Tests
         public static readonly string Registry = Path.Combine(Path.GetTempPath(), "rmu-pnp-tests-" + Process.GetCurrentProcess().Id);
         private readonly Process process;
         public string Port { get; }
+        /// <summary>The unit's log lines: what it received and sent back.</summary>
+        public readonly List<string> Log = new List<string>();
 
         static StandInUnit()
         {
@@ -50,7 +53,7 @@ namespace ARM.Tests
             };
             psi.EnvironmentVariables["RMU_PNP_DIR"] = Registry;
             process = Process.Start(psi);
-            process.OutputDataReceived += (s, e) => { };
+            process.OutputDataReceived += (s, e) => { if (e.Data != null) lock (Log) Log.Add(e.Data); };
             process.BeginOutputReadLine();
             for (int i = 0; i < 200 && !File.Exists(entry); i++)
                 Thread.Sleep(50);

@@ -173,10 +173,11 @@ namespace ArmAPI.ArmCore
             EnablepProgressUpdates = true;
 
 
-            // This constructor does not create cfgMgr or currCfgFile, so SetVersion,
-            // GetSoftwareVersion and the history and log methods need those set up another way
-            // first.
+            // The config manager and config file are created as in the parameterless constructor,
+            // so SetVersion, GetSoftwareVersion and the history and log methods work here too.
+            cfgMgr = new ConfigManager();
             InitCmdHandlers();
+            currCfgFile = new ArmConfigFile();
 
             // The port opens at 19200 regardless of the device's current rate; FindDeviceBaudRate
             // can locate the real rate.
@@ -498,11 +499,18 @@ namespace ArmAPI.ArmCore
             if (cmd == ARMCmdIndex.Idle || cmd == ARMCmdIndex.Unknown) return false;
             ARMCmdHandler ac = listCommands[(int)cmd];
             // Serialises access to the shared port so two threads cannot interleave a request and
-            // a reply. If ProcessCmd throws, the lock is not released.
+            // a reply. The lock is released even if ProcessCmd throws or the thread is aborted.
             Monitor.Enter(this);
 
-            bool retval = ac.ProcessCmd();
-            Monitor.Exit(this);
+            bool retval;
+            try
+            {
+                retval = ac.ProcessCmd();
+            }
+            finally
+            {
+                Monitor.Exit(this);
+            }
 
             return retval;
         }
@@ -850,7 +858,8 @@ namespace ArmAPI.ArmCore
                 // The CRC set inside ProcessLogFile is read through CurrFileCRC below, so this
                 // call must stay before SetRMHFileInfo.
                 List<byte> lst = ProcessLogFile(logBytelist);
-                WriteLogFile(filename, lst, FileType.rmh);
+                if (!WriteLogFile(filename, lst, FileType.rmh))
+                    throw new IOException("Cannot write " + filename);
                 RmhFilename = filename;
                 currCfgFile.SetRMHFileInfo(filename, lst.Count, CurrFileCRC);
                 FinishRMCFile();
@@ -889,7 +898,7 @@ namespace ArmAPI.ArmCore
                 // Handles the pointer wrapping past the end of a 1,000,000-byte circular area.
                 // Example: read 900,000 and write 100,000 give 200,000 bytes. When the pointers
                 // are equal it assumes a full buffer.
-                TotalBytes = ((int)1000000) + ReadPointer - LogWritePointer;
+                TotalBytes = ((int)1000000) - ReadPointer + LogWritePointer;
             }
             else
             {
@@ -931,7 +940,8 @@ namespace ArmAPI.ArmCore
             try
             {
                 List<byte> lst = ProcessLogFile(logBytelist);
-                WriteLogFile(filename, lst, FileType.rml);
+                if (!WriteLogFile(filename, lst, FileType.rml))
+                    throw new IOException("Cannot write " + filename);
                 RmlFilename = filename;
                 currCfgFile.SetRMLFileInfo(filename, lst.Count, CurrFileCRC);
                 FinishRMCFile();
@@ -1024,8 +1034,8 @@ namespace ArmAPI.ArmCore
         }
         public int CurrFileCRC { get; set; }
         /// <summary>
-        /// Any existing file is overwritten. I/O errors give false, and GetHistory and GetLog
-        /// ignore that result.
+        /// Any existing file is overwritten. I/O errors give false, which GetHistory and GetLog
+        /// report as a failed download.
         /// </summary>
         private bool WriteLogFile(string filename, List<byte> byteList, FileType filetype = FileType.rml)
         {
@@ -1135,7 +1145,7 @@ namespace ArmAPI.ArmCore
             // Teardown runs in reverse of ConnectToDevice. Individual failures are ignored so the
             // port is always closed.
             SetNormalMode();
-            DisableStreaming();
+            EnableStreaming();
             EndSession();
             // Port close runs while connected is still true, because ClosePort refuses when it is
             // false.
@@ -1337,6 +1347,7 @@ namespace ArmAPI.ArmCore
         /// <returns>Boolean if successful or not</returns>
         public bool ChangeDeviceBaudRate(int baud, bool bluetooth = false)
         {
+            bool inSession = IsInSession, streaming = IsStreaming, maintMode = IsInMaintMode;
 
             if (!this.SetBaudrate(baud))
             {
@@ -1348,12 +1359,17 @@ namespace ArmAPI.ArmCore
             {
                 return false;
             }
+            // The port is closed, so the reconnect below does not try to free the device on it.
+            connected = false;
             // The reconnect opens a new session and sets maintenance mode, with streaming off. The
-            // block below then reapplies states, but those flags now reflect the new connection.
+            // earlier states are then put back and reapplied by the block below.
             if (!this.ConnectToDevice(COMPort, baud, bluetooth))
             {
                 return false;
             }
+            IsInSession = inSession;
+            IsStreaming = streaming;
+            IsInMaintMode = maintMode;
             if (IsInSession)
             {
                 this.StartSession();
