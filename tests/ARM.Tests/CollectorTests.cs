@@ -188,11 +188,99 @@ namespace ARM.Tests
                     string rmc = Directory.GetFiles(Path.Combine(work, "ACC", "Logs", "5012345"), "*.rmc").Single();
                     Assert.Contains("[Log]" + Environment.NewLine + "USER ABORTED OPERATIONS!", File.ReadAllText(rmc));
                     Assert.False(collector.LogCollected);
+
+                    // A file that cannot be written is a failed download too.
+                    Assert.False(collector.Device.GetHistory(Path.Combine(work, "gone", "u.rmh")));
+                    Assert.Contains("[History]" + Environment.NewLine + "ERROR DOWNLOADING HISTORY FILE!", File.ReadAllText(rmc));
                 }
                 finally
                 {
                     collector.StopCollection();
                 }
+            }
+        }
+
+        [Fact]
+        public void StoppingDuringADownloadReleasesTheUnitStreamingAndTheNextDownloadRuns()
+        {
+            using (var unit = new StandInUnit("usb", "COM58", "--rml", Bytes(TempDir(), "u.rml", 200000)))
+            {
+                var collector = Collect(TempDir(), out var info);
+                try
+                {
+                    var progress = new ManualResetEvent(false);
+                    collector.OnUpdateFileProgress += p => { if (p > 0) progress.Set(); };
+                    Assert.True(collector.RetrieveData());
+                    Assert.True(progress.WaitOne(30000));
+                    Assert.True(collector.StopCollection());
+                    Thread.Sleep(500);
+                    lock (unit.Log)
+                        Assert.Contains("RX 21-13-02-00-01-00", unit.Log.Last(l => l.Contains("RX 21-13-")));
+
+                    Assert.True(collector.ConnectToDevice(info));
+                    Assert.True(collector.RetrieveData());
+                }
+                finally
+                {
+                    collector.StopCollection();
+                }
+            }
+        }
+
+        [Fact]
+        public void TheUnitsListIsNeverSeenEmptyWhileASearchRebuildsIt()
+        {
+            using (new StandInUnit("usb", "COM59"))
+            {
+                var collector = Collect(TempDir(), out var info);
+                try
+                {
+                    int searches = 0;
+                    collector.OnUpdateConnectionInfoChanged += () => searches++;
+                    var search = new Thread(() => { while (searches < 500) collector.ManualFindPorts(); });
+                    search.Start();
+                    try
+                    {
+                        while (search.IsAlive)
+                            Assert.Equal("COM59", collector.Connections.Single().COMPort);
+                    }
+                    finally
+                    {
+                        searches = 500;
+                        search.Join();
+                    }
+                }
+                finally
+                {
+                    collector.StopCollection();
+                }
+            }
+        }
+
+        [Fact]
+        public void OnlyPairedUnitsAreListedAndAnEntryNamingNoPortIsPassedOver()
+        {
+            // A paired headset, and an entry of the unit's own that names no port.
+            string headset = Path.Combine(StandInUnit.Registry, "headset.pnp"), peripheral = Path.Combine(StandInUnit.Registry, "COM60-device.pnp");
+            string paired = Path.Combine(StandInUnit.Registry, "paired"), pid = "Pid=" + System.Diagnostics.Process.GetCurrentProcess().Id;
+            File.WriteAllLines(headset, new[] { "Caption=Headset", "BluetoothAddress=001122334455", "BluetoothName=Headset", pid });
+            File.AppendAllText(paired, "001122334455\n");
+            try
+            {
+                var bt = new BluetoothManager();
+                Assert.False(bt.ScanArmInRangeSynch());
+                using (new StandInUnit("bt", "COM60"))
+                {
+                    File.WriteAllLines(peripheral, new[] { "Caption=Bluetooth Peripheral Device", @"DeviceID=BTHENUM\DEV_0080E1000060\7&1A2B3C4D&0&BLUETOOTHDEVICE_0080E1000060", pid });
+                    Assert.True(bt.ScanArmInRangeSynch());
+                    Assert.Equal("COM60", bt.BluetoothComports["0080E1000060"]);
+                }
+            }
+            finally
+            {
+                File.Delete(headset);
+                File.Delete(peripheral);
+                File.WriteAllLines(paired, File.ReadAllLines(paired).Where(a => a != "001122334455"));
             }
         }
 
@@ -292,6 +380,22 @@ namespace ARM.Tests
                 good[good.Length - 1] ^= 0xFF;
                 line.AnswerNext(good);
                 Assert.False(device.GetSoftwareVersion(out version));
+                device.ClosePort();
+            }
+        }
+
+        [Fact]
+        public void ADeviceOpenedByItsPortNameReadsTheVersionAndStartsAConfigFile()
+        {
+            using (var line = new ScriptedLine("COM61"))
+            {
+                var device = new ARMDevice(line.Port);
+                line.AnswerNext(Reply(0x21, 0x28, 0x03, 0x00, 0x07, 0x17, 0x04));
+                Assert.True(device.GetSoftwareVersion(out string version));
+                Assert.Equal("1.23", version);
+                string rmc = Path.Combine(StandInUnit.Registry, Guid.NewGuid().ToString("N") + ".rmc");
+                Assert.False(device.CreateConfigFile(rmc));
+                Assert.True(File.Exists(rmc));
                 device.ClosePort();
             }
         }
