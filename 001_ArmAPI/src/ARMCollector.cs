@@ -871,6 +871,7 @@ namespace ArmAPI
                     }
                 }
             }
+            searcher.Dispose();
 
 
             // The Bluetooth scan runs synchronously, so each port search waits for it to finish.
