@@ -1147,7 +1147,7 @@ namespace ARMCommonUtils
                     return false;
 
                 var reader = new XmlSerializer(t);
-                using var file = new FileStream(filename, FileMode.Open);
+                using var file = new FileStream(filename, FileMode.Open, FileAccess.Read);
                 if (t == typeof(ConfigArm1Content))
                 {
                     activeConfig = (ConfigArm1Content)reader.Deserialize(file);

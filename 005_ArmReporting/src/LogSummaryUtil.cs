@@ -357,7 +357,7 @@ namespace ARMReporting
             {
                 XmlSerializer x = new XmlSerializer(typeof(LogSummary));
                 // Any error while opening or reading returns null instead of throwing.
-                using (FileStream fs = new FileStream(filename, FileMode.Open))
+                using (FileStream fs = new FileStream(filename, FileMode.Open, FileAccess.Read))
                 {
                     cfg = (LogSummary)x.Deserialize(fs);
                 }
