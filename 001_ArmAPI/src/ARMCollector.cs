@@ -295,6 +295,11 @@ namespace ArmAPI
             if (timerKeepAndCheckAlive != null)
                 timerKeepAndCheckAlive.Stop();
 
+            // A search or check that is running re-arms its timer when it ends; without their
+            // handlers the timers then do nothing, so the stopped collector probes no more ports.
+            timerFindPorts.Elapsed -= TimerFindPorts_Elapsed;
+            timerKeepAndCheckAlive.Elapsed -= TimerKeepAndCheckAlive_Elapsed;
+
             if (threadRetrieveData != null && threadRetrieveData.IsAlive)
                 threadRetrieveData.Abort();
             // The aborted thread cannot clear the flag itself, so the next download could not start.

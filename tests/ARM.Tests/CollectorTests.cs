@@ -228,6 +228,25 @@ namespace ARM.Tests
         }
 
         [Fact]
+        public void AStopDuringASearchEndsTheSearching()
+        {
+            using (var unit = new StandInUnit("usb", "COM61"))
+            {
+                var collector = new ARMCollector { WorkingDirectory = TempDir(), AutoConnect1stPort = false };
+                var stopped = new ManualResetEvent(false);
+                // Told inside the search, once the unit has been probed; the search re-arms its timer after.
+                collector.OnUpdateConnectionInfoChanged += () => { collector.StopCollection(); stopped.Set(); };
+                Assert.True(collector.StartCollection());
+                Assert.True(stopped.WaitOne(30000));
+                Thread.Sleep(500);
+                int heard;
+                lock (unit.Log) heard = unit.Log.Count;
+                Thread.Sleep(6000);
+                lock (unit.Log) Assert.Equal(heard, unit.Log.Count);
+            }
+        }
+
+        [Fact]
         public void TheUnitsListIsNeverSeenEmptyWhileASearchRebuildsIt()
         {
             using (new StandInUnit("usb", "COM59"))
