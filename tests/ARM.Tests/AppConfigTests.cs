@@ -5,7 +5,7 @@ using Xunit;
 
 namespace ARM.Tests
 {
-    [Collection("AppConfig")]
+    [Collection("serial lines")]
     public class AppConfigTests
     {
         [Fact]

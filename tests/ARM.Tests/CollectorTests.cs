@@ -213,9 +213,11 @@ namespace ARM.Tests
                     Assert.True(collector.RetrieveData());
                     Assert.True(progress.WaitOne(30000));
                     Assert.True(collector.StopCollection());
-                    Thread.Sleep(500);
-                    lock (unit.Log)
-                        Assert.Contains("RX 21-13-02-00-01-00", unit.Log.Last(l => l.Contains("RX 21-13-")));
+                    // The unit logs what it got a little later; the last streaming command it gets is the enable.
+                    Func<string> streaming = () => { lock (unit.Log) return unit.Log.Last(l => l.Contains("RX 21-13-")); };
+                    for (int i = 0; i < 200 && !streaming().Contains("RX 21-13-02-00-01-00"); i++)
+                        Thread.Sleep(50);
+                    Assert.Contains("RX 21-13-02-00-01-00", streaming());
 
                     Assert.True(collector.ConnectToDevice(info));
                     Assert.True(collector.RetrieveData());

@@ -23,7 +23,7 @@ namespace ARM.Tests
     /// The events and reports panels as the main window joins them, on the sample unit's files
     /// copied under a working folder of their own.
     /// </summary>
-    [Collection("AppConfig")]
+    [Collection("serial lines")]
     public class PanelsTests : IDisposable
     {
         const string Serial = "500104217";

@@ -77,7 +77,10 @@ namespace ARM.Tests
         }
     }
 
-    /// <summary>The tests on serial lines run one at a time; their registry folder goes at the end.</summary>
+    /// <summary>
+    /// The tests on serial lines run one at a time, and with them those of the main window, whose
+    /// port search would reach their units; the registry folder goes at the end.
+    /// </summary>
     [CollectionDefinition("serial lines")]
     public class SerialLines : ICollectionFixture<SerialLines.Registry>
     {
