@@ -57,8 +57,8 @@ namespace ArmReporting.Helpers.DataProcessors
         #region Properties
 
         /// <summary>
-        /// Fixed 594 ms per compression, so 100 compressions give 59,400 ms, the same figure the
-        /// pause calculation below takes off per compression.
+        /// Fixed 594 ms per compression, so 100 compressions give 59,400 ms. The pause calculation
+        /// below takes this off the active time.
         /// </summary>
         public double CompressionTime
         {
@@ -245,9 +245,10 @@ namespace ArmReporting.Helpers.DataProcessors
                 // compressions give 2 × 3000 = 6000 ms.
                 int suspectedCompressions = (protocolCompressionCount / 30) * 3000;  // 3000 ms
 
-                // The pause total is recomputed as active time minus 594 ms per compression plus
-                // the protocol gaps. For example, 120,000 − 100 × 594 + 6000 = 66,600 ms.
-                totalTimePaused = TimeSpan.FromMilliseconds(activeDuration.TotalMilliseconds - (totalCompressionCount * 594) + suspectedCompressions);
+                // The pause total is recomputed as active time minus CompressionTime (594 ms per
+                // compression) plus the protocol gaps. For example, 120,000 − 100 × 594 + 6000 =
+                // 66,600 ms.
+                totalTimePaused = TimeSpan.FromMilliseconds(activeDuration.TotalMilliseconds - CompressionTime + suspectedCompressions);
 
                 if (totalTimePaused.TotalMilliseconds < 0)
                 {
