@@ -141,12 +141,12 @@ namespace ARMFormsCtlLibrary
         }
 
 
-        public delegate void UpdateWorkindDirChanged(String newDir);
-        public UpdateWorkindDirChanged updateWorkingDirChanged;
+        public delegate void UpdateWorkingDirChanged(String newDir);
+        public UpdateWorkingDirChanged updateWorkingDirChanged;
         /// <summary>
         /// Keeps a single subscriber; adds are ignored while one is attached.
         /// </summary>
-        public event UpdateWorkindDirChanged OnUpdateWorkingDirChanged
+        public event UpdateWorkingDirChanged OnUpdateWorkingDirChanged
         {
             add
             {
