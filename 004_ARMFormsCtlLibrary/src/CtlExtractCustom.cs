@@ -1171,7 +1171,7 @@ namespace ARMFormsCtlLibrary
         {
             // Unselect any selected items
             if (objLV.SelectedItem != null)
-                ((System.Windows.Forms.ListViewItem)objLV.SelectedItem).Selected = false;
+                objLV.SelectedItem.Selected = false;
         }
 
         #region Component Designer generated code
