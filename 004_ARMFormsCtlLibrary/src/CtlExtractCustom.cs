@@ -141,12 +141,12 @@ namespace ARMFormsCtlLibrary
         }
 
 
-        public delegate void UpdateWorkindDirChanged(String newDir);
-        public UpdateWorkindDirChanged updateWorkingDirChanged;
+        public delegate void UpdateWorkingDirChanged(String newDir);
+        public UpdateWorkingDirChanged updateWorkingDirChanged;
         /// <summary>
         /// Keeps a single subscriber; adds are ignored while one is attached.
         /// </summary>
-        public event UpdateWorkindDirChanged OnUpdateWorkingDirChanged
+        public event UpdateWorkingDirChanged OnUpdateWorkingDirChanged
         {
             add
             {
@@ -1171,7 +1171,7 @@ namespace ARMFormsCtlLibrary
         {
             // Unselect any selected items
             if (objLV.SelectedItem != null)
-                ((System.Windows.Forms.ListViewItem)objLV.SelectedItem).Selected = false;
+                objLV.SelectedItem.Selected = false;
         }
 
         #region Component Designer generated code
