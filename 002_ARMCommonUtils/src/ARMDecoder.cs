@@ -118,7 +118,6 @@ namespace ARMCommonUtils
 
                         //need to know current data type in order to know the size of the variable
                         int dataType = RawData[currentIndex] >> 2;
-                        int dataValueFlg = RawData[currentIndex];
 
                         // The current code version is tried first. If it lacks the type, the
                         // search falls back to the other versions.
@@ -184,40 +183,40 @@ namespace ARMCommonUtils
                             // Drops everything up to the first underscore. With no underscore,
                             // IndexOf returns -1 and the full name is kept.
                             int index = dataName.IndexOf("_") + 1;
-                            DataTag n_DataTag = new DataTag((dataName.Substring(index, dataName.Length - index)), data);
+                            DataTag tag = new DataTag((dataName.Substring(index, dataName.Length - index)), data);
 
                             switch (currentDataType.dataType)
                             {
                                 case ("timestamp"):
-                                    n_DataTag.SetDateTimeValue(DecodeDate(n_DataTag.rawData));
+                                    tag.SetDateTimeValue(DecodeDate(tag.rawData));
                                     // Later decimal tags are stamped with this time until the next
                                     // timestamp record.
-                                    current_Time = n_DataTag.GetDateTimeValue();
+                                    current_Time = tag.GetDateTimeValue();
                                     break;
 
                                 case ("decimal"):
-                                    n_DataTag.SetDataValue(DecodeDecimal(n_DataTag.rawData, data.Length));
-                                    n_DataTag.SetDateTimeValue(current_Time);
+                                    tag.SetDataValue(DecodeDecimal(tag.rawData, data.Length));
+                                    tag.SetDateTimeValue(current_Time);
                                     break;
 
                             }
 
-                            n_DataTag.dataType = currentDataType.dataType;
+                            tag.dataType = currentDataType.dataType;
 
 
 
                             if (currentDataType.dataUnit != null || currentDataType.dataUnit != "")
                             {
-                                n_DataTag.dataUnit = currentDataType.dataUnit;
+                                tag.dataUnit = currentDataType.dataUnit;
                             }
 
-                            TagList.Add(n_DataTag);
+                            TagList.Add(tag);
 
                             // A revision record switches the definitions used for the records that
                             // follow it. A zero value is ignored.
-                            if (n_DataTag.dataName.Contains("HISTORY_REVISION"))
+                            if (tag.dataName.Contains("HISTORY_REVISION"))
                             {
-                                int newCode = (int)(n_DataTag.GetDataValue());
+                                int newCode = (int)(tag.GetDataValue());
                                 if (newCode != 0)
                                     armCodeVersion = newCode;
                             }
@@ -250,16 +249,14 @@ namespace ARMCommonUtils
 
         private void ParseRmcData(string[] RawData, string ConfigFileName)
         {
-            string[] data = RawData;
             Stack<string> dataStack = new Stack<string>();
 
             // Lines are pushed in reverse so that Pop returns them in file order.
-            for (int i = data.Length - 1; i >= 0; i--)
+            for (int i = RawData.Length - 1; i >= 0; i--)
             {
-                dataStack.Push(data[i]);
+                dataStack.Push(RawData[i]);
             }
 
-            List<object> parsedData = new List<object>();
             List<string> rawDevice = new List<string>();
             List<string> rawBasic = new List<string>();
             List<string> rawLogSession = new List<string>();
@@ -270,12 +267,10 @@ namespace ARMCommonUtils
 
             while (dataStack.Count > 0)
             {
-                string trash = null;
-
                 // Section header lines are kept in their own section's list. The setters skip them
                 // because they contain no '='. Bracketed lines that are not listed here stay in
                 // the current section.
-                switch (trash = dataStack.Peek())
+                switch (dataStack.Peek())
                 {
                     case ("[Device]"):
                         section = ConfigSection.device;
@@ -368,11 +363,11 @@ namespace ARMCommonUtils
                 }
             }
 
-            Dictionary<string, byte[]> rawConfigTest = new Dictionary<string, byte[]>();
+            Dictionary<string, byte[]> rawConfig = new Dictionary<string, byte[]>();
 
             //Pull raw config items
-            rawConfigTest = RMC.GetConfig();
-            foreach (KeyValuePair<string, byte[]> currentComp in rawConfigTest)
+            rawConfig = RMC.GetConfig();
+            foreach (KeyValuePair<string, byte[]> currentComp in rawConfig)
             {
                 if (compressed.ContainsKey(currentComp.Key))
                 {
@@ -403,7 +398,6 @@ namespace ARMCommonUtils
                             try
                             {
                                 string tName = currentUncompressed.Value.TagName;
-                                int dOffset = currentUncompressed.Value.Offset;
                                 int dSize = currentUncompressed.Value.Size;
                                 string dType = currentUncompressed.Value.DataType;
                                 byte[] subData = new byte[dSize + 1];
@@ -612,7 +606,6 @@ namespace ARMCommonUtils
                                 currentEvent.EventCompleteAnalysis(def);
                                 DetermineDataEventTypes(currentEvent);
                                 eventList.Add(currentEvent);
-                                DateTime time = TagList[j - 1].GetDateTimeValue();
                                 currentEvent = new DataEvent();
 
                             }
