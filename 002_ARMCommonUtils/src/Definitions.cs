@@ -500,14 +500,14 @@ namespace ARMCommonUtils
 
                     
 
-                    Tuple<string, int, string, int> _error2 = new Tuple<string, int, string, int>(_moduleName, 
+                    Tuple<string, int, string, int> _errorDef = new Tuple<string, int, string, int>(_moduleName, 
                         _moduleCode, _error, _errorCode);
 
                     try
                     {
                         // Duplicate keys are dropped silently, so the first definition loaded for
                         // a key wins.
-                        velralorErrorTypeDef.Add(_errorKey, _error2);
+                        velralorErrorTypeDef.Add(_errorKey, _errorDef);
                     }
                     catch(Exception)// duplicate key
                     {
@@ -538,15 +538,15 @@ namespace ARMCommonUtils
         /// Pulls the errors after a DataSet has been loaded.
         /// </summary>
         /// <returns></returns>
-        public List<DeviceError> GetDataSetErrors(DataEvent _errors)
+        public List<DeviceError> GetDataSetErrors(DataEvent _dataEvent)
         {
             // Only the first eventCt entries of TagList are read, and tags not named ERROR are
             // skipped. Results keep tag order.
             List<DeviceError> _retValue = new List<DeviceError>();
 
-            for (int _i = 0; _i < _errors.eventCt; _i++)
+            for (int _i = 0; _i < _dataEvent.eventCt; _i++)
             {
-                if (_errors.TagList[_i].dataName == "ERROR")
+                if (_dataEvent.TagList[_i].dataName == "ERROR")
                 {
                     long _damSeverity = 0;
                     long _damMode = 0;
@@ -555,7 +555,7 @@ namespace ARMCommonUtils
                     long _damErrorId = 0;
 
 
-                    DataTag _dt = _errors.TagList[_i];
+                    DataTag _dt = _dataEvent.TagList[_i];
                     _damModuleIdErrorId = _dt.GetDataValue();
                     // Layout of the 16-bit value: bit 15 is severity, bits 14-13 mode, bits 12-8
                     // module id (0-31), bits 7-0 error id. For example, 0xA305 gives severity 1,
@@ -578,15 +578,15 @@ namespace ARMCommonUtils
                         // raw hex. An unknown module reports MODULE NOT FOUND with the raw hex.
                         if(velralorErrorTypeDef.ContainsKey(_key))
                         {
-                            Tuple<string, int, string, int> _errors2 = velralorErrorTypeDef[_key];
+                            Tuple<string, int, string, int> _errorDef = velralorErrorTypeDef[_key];
 
                             DeviceError _err = new DeviceError();
                             _err.severity = _damSeverity;
                             _err.persistent = _damMode;
                             _err.moduleCode = _damModuleId;
                             _err.errorCode = _damErrorId;
-                            _err.moduleName = _errors2.Item1;
-                            _err.error = _errors2.Item3;
+                            _err.moduleName = _errorDef.Item1;
+                            _err.error = _errorDef.Item3;
                             _err.timestamp = _dt.GetDateTimeValue();
                             _err.rawErrorValue = _damModuleIdErrorId;
 
@@ -608,7 +608,7 @@ namespace ARMCommonUtils
 
                             if(velralorErrorTypeDef.ContainsKey(_key))
                             {
-                                Tuple<string, int, string, int> _errors2 = Tuple.Create(velralorErrorTypeDef[_key].Item1, 
+                                Tuple<string, int, string, int> _errorDef = Tuple.Create(velralorErrorTypeDef[_key].Item1, 
                                     velralorErrorTypeDef[_key].Item2,
                                     string.Format("MODULE ({0})  RAW CODE ({1}) ", velralorErrorTypeDef[_key].Item1, 
                                     _damModuleIdErrorId.ToString("X")),
@@ -618,8 +618,8 @@ namespace ARMCommonUtils
                                 _err.persistent = _damMode;
                                 _err.moduleCode = _damModuleId;
                                 _err.errorCode = _damErrorId;
-                                _err.moduleName = _errors2.Item1;
-                                _err.error = _errors2.Item3;
+                                _err.moduleName = _errorDef.Item1;
+                                _err.error = _errorDef.Item3;
                                 _err.timestamp = _dt.GetDateTimeValue();
                                 _err.rawErrorValue = _damModuleIdErrorId;
 
@@ -633,7 +633,7 @@ namespace ARMCommonUtils
                             }
                             else // module doesnt exist or raw code, just display raw code
                             {
-                                Tuple<string, int, string, int> _errors2 = Tuple.Create(string.Format("MODULE NOT FOUND ({0})", _damModuleId), 
+                                Tuple<string, int, string, int> _errorDef = Tuple.Create(string.Format("MODULE NOT FOUND ({0})", _damModuleId), 
                                     (int)_damModuleId, string.Format("RAW CODE ({0}) ", _damModuleIdErrorId.ToString("X")),
                                     (int)_damErrorId);
 
@@ -643,8 +643,8 @@ namespace ARMCommonUtils
                                 _err.persistent = _damMode;
                                 _err.moduleCode = _damModuleId;
                                 _err.errorCode = _damErrorId;
-                                _err.moduleName = _errors2.Item1;
-                                _err.error = _errors2.Item3;
+                                _err.moduleName = _errorDef.Item1;
+                                _err.error = _errorDef.Item3;
                                 _err.timestamp = _dt.GetDateTimeValue();
                                 _err.rawErrorValue = _damModuleIdErrorId;
 
