@@ -55,8 +55,8 @@ namespace ARMCommonUtils.Configuration
                 // expirationDate counts seconds from this invariant-parsed epoch, so 86400 gives
                 // one day after it. Values above int.MaxValue turn negative in the cast and give a
                 // time before the epoch.
-                DateTime _SyncExpirationDate = DateTime.ParseExact("1/1/2000 00:00:00", "M/d/yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
-                BatteryExpiration = _SyncExpirationDate.AddSeconds((int)battRequest.expirationDate);
+                DateTime _epoch = DateTime.ParseExact("1/1/2000 00:00:00", "M/d/yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+                BatteryExpiration = _epoch.AddSeconds((int)battRequest.expirationDate);
 
                 Charge = battRequest.charge;
                 FullSerialNumber = battRequest.fullSerialNum;
@@ -94,8 +94,8 @@ namespace ARMCommonUtils.Configuration
                 CommonUtils.ByteArrayToStruct(bytes, ref _battReq114);
                 battReq114 = (BatteryRequestv114)_battReq114;
 
-                DateTime _SyncExpirationDate = DateTime.ParseExact("1/1/2000 00:00:00", "M/d/yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
-                BatteryExpiration = _SyncExpirationDate.AddSeconds((int)battReq114.expirationDate);
+                DateTime _epoch = DateTime.ParseExact("1/1/2000 00:00:00", "M/d/yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+                BatteryExpiration = _epoch.AddSeconds((int)battReq114.expirationDate);
 
                 Charge = battReq114.charge;
                 FullSerialNumber = battReq114.fullSerialNum;
