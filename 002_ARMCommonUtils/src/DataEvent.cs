@@ -884,7 +884,7 @@ namespace ARMCommonUtils
                             break;
 
                         case "PSTALL_MILS":
-                            raw.Pstall_mills = TagList[i].GetDataValue();
+                            raw.Pstall_mils = TagList[i].GetDataValue();
                             raw.ContainsNumericalData = true;
                             raw.ContainsCompressionData = true;
                             break;

@@ -137,7 +137,7 @@ namespace ARMCommonUtils
 
         public double Prest_mils { set { prest_mils = value; } get { return Translate_mils(prest_mils); } }
 
-        public double Pstall_mills { set { pstall_mils = value; } get { return Translate_mils(pstall_mils); } }
+        public double Pstall_mils { set { pstall_mils = value; } get { return Translate_mils(pstall_mils); } }
 
         public double Stroke_flex_mils { set { stroke_flex_mils = value; } get { return Translate_mils(stroke_flex_mils); } }
 
