@@ -231,7 +231,7 @@ namespace ARMCommonUtils
             //
             // Remove wall adapter tags from the overview window tags list.
             //
-            List<TagHeaders> turnOver = new List<TagHeaders>();
+            List<TagHeaders> tagHeaders = new List<TagHeaders>();
             TagHeaders temp = new TagHeaders();
             List<DataTag> TempTagList = new List<DataTag>();
             if (_dataTag == null)
@@ -270,7 +270,7 @@ namespace ARMCommonUtils
                         // The escaped slashes are literal, so the date always uses '/' whatever
                         // the current culture's date separator is.
                         temp.data = err.timestamp.ToString(@"yyyy\/MM\/dd HH:mm:ss");
-                        turnOver.Add(temp);
+                        tagHeaders.Add(temp);
                     }
                 }
                 else if (tag.dataType.Contains("timestamp"))
@@ -278,25 +278,25 @@ namespace ARMCommonUtils
                     temp = new TagHeaders();
                     temp.dataType = tag.dataName;
                     temp.data = tag.GetDateTimeValue().ToString(@"yyyy\/MM\/dd HH:mm:ss");
-                    turnOver.Add(temp);
+                    tagHeaders.Add(temp);
                 }
                 else if (tag.dataType.Contains("decimal"))
                 {
                     temp = new TagHeaders();
                     temp.dataType = tag.dataName;
                     temp.data = tag.GetDataValue().ToString();
-                    turnOver.Add(temp);
+                    tagHeaders.Add(temp);
                 }
                 else
                 {
                     temp = new TagHeaders();
                     temp.dataType = tag.dataName;
                     temp.data = "EVENT";
-                    turnOver.Add(temp);
+                    tagHeaders.Add(temp);
                 }
             }
             #endregion
-            return turnOver;
+            return tagHeaders;
         }
 
         /// <summary>
@@ -329,7 +329,7 @@ namespace ARMCommonUtils
         /// </summary>
         public void CompressionTime()
         {
-            List<DataTag> edittedCompTags = new List<DataTag>();
+            List<DataTag> compressionTags = new List<DataTag>();
 
             // Tags are kept in TagList order, and the history built from them depends on that
             // order.
@@ -338,46 +338,46 @@ namespace ARMCommonUtils
                 switch (tag.dataName)
                 {
                     case "STARTUP":
-                        edittedCompTags.Add(tag);
+                        compressionTags.Add(tag);
                         break;
                     case "RUN_CONTINUOUS":
-                        edittedCompTags.Add(tag);
+                        compressionTags.Add(tag);
                         break;
                     case "RUN_PROTOCOL":
-                        edittedCompTags.Add(tag);
+                        compressionTags.Add(tag);
                         break;
                     case "ERROR":
-                        edittedCompTags.Add(tag);
+                        compressionTags.Add(tag);
                         break;
                     case "PAUSE_BUTTON":
-                        edittedCompTags.Add(tag);
+                        compressionTags.Add(tag);
                         break;
                     case "RESTART":
-                        edittedCompTags.Add(tag);
+                        compressionTags.Add(tag);
                         break;
                     case "HIBERNATION":
-                        edittedCompTags.Add(tag);
+                        compressionTags.Add(tag);
                         break;
                     case "UNIT_SHUT_DOWN":
-                        edittedCompTags.Add(tag);
+                        compressionTags.Add(tag);
                         break;
                     case "COMPRESSIONS":
-                        edittedCompTags.Add(tag);
+                        compressionTags.Add(tag);
                         break;
                     case "BATTERY_UNPLUGGED":
-                        edittedCompTags.Add(tag);
+                        compressionTags.Add(tag);
                         break;
                     case "BATTERY_PLUGGED_IN":
-                        edittedCompTags.Add(tag);
+                        compressionTags.Add(tag);
                         break;
                 }
             }
 
             // A history is built only from two or more relevant tags; with fewer,
             // historyDataPoints keeps its previous value.
-            if(edittedCompTags.Count > 1)
+            if(compressionTags.Count > 1)
             {
-                CalculateCompressionTime(edittedCompTags);
+                CalculateCompressionTime(compressionTags);
             }    
         }
         /// <summary>
@@ -387,8 +387,8 @@ namespace ARMCommonUtils
         {
             bool IsActiveCompression = false;
             bool IsPaused = false;
-            TimeSpan tsOne = new TimeSpan();
-            TimeSpan tsPauseOne = new TimeSpan();
+            TimeSpan compressingTime = new TimeSpan();
+            TimeSpan pausedTime = new TimeSpan();
             DateTime tempDateTime = new DateTime();
             DateTime tempDateTimePre = new DateTime();
 
@@ -403,11 +403,11 @@ namespace ARMCommonUtils
                     case "STARTUP":
                         if (IsActiveCompression)
                         {
-                            tsOne += interval;
+                            compressingTime += interval;
                         }
                         else
                         {
-                            tsPauseOne += interval;
+                            pausedTime += interval;
                         }
 
                         IsActiveCompression = false;
@@ -415,22 +415,22 @@ namespace ARMCommonUtils
                     case "RUN_CONTINUOUS":
                         if (IsActiveCompression == true)
                         {
-                            tsOne += interval;
+                            compressingTime += interval;
                         }
                         else
                         {
-                            tsPauseOne += interval;
+                            pausedTime += interval;
                         }
                         IsActiveCompression = true;
                         break;
                     case "RUN_PROTOCOL":
                         if (IsActiveCompression == true)
                         {
-                            tsOne += interval;
+                            compressingTime += interval;
                         }
                         else
                         {
-                            tsPauseOne += interval;
+                            pausedTime += interval;
                         }
                         IsActiveCompression = true;
                         break;
@@ -443,11 +443,11 @@ namespace ARMCommonUtils
 
                         if (IsActiveCompression == true)
                         {
-                            tsOne += interval;
+                            compressingTime += interval;
                         }
                         else
                         {
-                            tsPauseOne += interval;
+                            pausedTime += interval;
                         }
 
                         if (errTemp.severity == 1)
@@ -458,13 +458,13 @@ namespace ARMCommonUtils
                     case "PAUSE_BUTTON":
                         if (IsActiveCompression == true)
                         {
-                            tsOne += interval;
+                            compressingTime += interval;
                             IsActiveCompression = false;
                             IsPaused = true;
                         }
                         else
                         {
-                            tsPauseOne += interval;
+                            pausedTime += interval;
                             if(IsPaused == true)
                             {
                                 IsActiveCompression = true;
@@ -475,47 +475,47 @@ namespace ARMCommonUtils
                     case "RESTART":
                         if (IsActiveCompression == true)
                         {
-                            tsOne += interval;
+                            compressingTime += interval;
                         }
                         else
                         {
-                            tsPauseOne += interval;
+                            pausedTime += interval;
                         }
                         IsActiveCompression = true;
                         break;
                     case "HIBERNATION":
                         if (IsActiveCompression == true)
                         {
-                            tsOne += interval;
+                            compressingTime += interval;
                         }
                         else
                         {
-                            tsPauseOne += interval;
+                            pausedTime += interval;
                         }
                         IsActiveCompression = false;
                         break;
                     case "UNIT_SHUT_DOWN":
                         if (IsActiveCompression == true)
                         {
-                            tsOne += interval;
+                            compressingTime += interval;
                         }
                         else
                         {
-                            tsPauseOne += interval;
+                            pausedTime += interval;
                         }
                         IsActiveCompression = false;
                         break;
                 }
                 if (i == 0)
                 {
-                    tsOne = TimeSpan.Zero;
-                    tsPauseOne = TimeSpan.Zero;
+                    compressingTime = TimeSpan.Zero;
+                    pausedTime = TimeSpan.Zero;
                 }
                 tempDateTimePre = tempDateTime;
             }
 
-            timeCompressing = tsOne;
-            timePaused = tsPauseOne;
+            timeCompressing = compressingTime;
+            timePaused = pausedTime;
         }
 
         private void CalculateCompressionTime(List<DataTag> tDT)
@@ -641,10 +641,10 @@ namespace ARMCommonUtils
                     {
                         if (compression[i].Item3 == 1)
                         {
-                            string D = Retval[tempRun].Item2;
-                            double T = Retval[tempRun].Item3;
-                            DateTime W = Retval[tempRun].Item1;
-                            Retval[tempRun] = Tuple.Create(W, D, T + compression[i].Item3);
+                            string runLabel = Retval[tempRun].Item2;
+                            double runCount = Retval[tempRun].Item3;
+                            DateTime runStart = Retval[tempRun].Item1;
+                            Retval[tempRun] = Tuple.Create(runStart, runLabel, runCount + compression[i].Item3);
                         }
                         else
                         {
