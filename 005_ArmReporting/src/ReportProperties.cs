@@ -100,7 +100,7 @@ namespace ARMReporting
         public int ConfigTableColBorders { get; set; }
         
         public int ConfigTableColSize { get; set; }
-        public bool configTableHeadingFormat { get; set; }
+        public bool ConfigTableHeadingFormat { get; set; }
         public ParagraphAlignment ConfigTableDefaultAlignment { get; set; }
         public ParagraphAlignment ConfigTableCol1Alignment { get; set; }
         public int ColTableMergeRight { get; set; }
@@ -145,7 +145,7 @@ namespace ARMReporting
         public int CompressionSummaryTableLeftIndent { get; set; }
         public ParagraphAlignment CompressionSummaryTableFormatAlignment { get; set; }
         public bool CompressionSummaryTableFontBold { get; set; }
-        public bool CompresionSummaryTableHeadingFormat { get; set; }
+        public bool CompressionSummaryTableHeadingFormat { get; set; }
         public Color CompressionSummaryTableShadingColor { get; set; }
         public ParagraphAlignment CompressionSummaryTableDefaultAlignment { get; set; }
         //Compression Graph Table properties, it gives number of compressions graph
@@ -160,7 +160,7 @@ namespace ARMReporting
         public int CompressionGraphTableColBorders { get; set; }
         public int CompressionGraphTableColSize { get; set; }
         public bool CompressionGraphTableFontBold { get; set; }
-        public bool CompresionGraphTableHeadingFormat { get; set; }
+        public bool CompressionGraphTableHeadingFormat { get; set; }
         public Color CompressionGraphTableShadingColor { get; set; }
         public ParagraphAlignment CompressionGraphTableFormatAlignment { get; set; }
         public ParagraphAlignment CompressionGraphTableDefaultAlignment { get; set; }
@@ -233,7 +233,7 @@ namespace ARMReporting
             // Config and compression-graph tables share an indent of 60.
             ConfigTableLeftIndent = 60;
 
-            configTableHeadingFormat = true;
+            ConfigTableHeadingFormat = true;
             // SetDefaults assigns no column border or column size for the compression graph table,
             // so those stay 0.
             ConfigTableColBorders = 5;
@@ -298,7 +298,7 @@ namespace ARMReporting
             CompressionSummaryTableBordersVisible = false;
             CompressionSummaryTableLeftIndent = 125;
             CompressionSummaryTableFontBold = true;
-            CompresionSummaryTableHeadingFormat = true;
+            CompressionSummaryTableHeadingFormat = true;
             CompressionSummaryTableShadingColor = Colors.LightGray;
             // Compression summary and graph tables centre their formatted cells but default to
             // left alignment elsewhere.
@@ -314,7 +314,7 @@ namespace ARMReporting
             CompressionGraphTableBordersVisible = false;
             CompressionGraphTableLeftIndent =  60;
             CompressionGraphTableFontBold = true;
-            CompresionGraphTableHeadingFormat = true;
+            CompressionGraphTableHeadingFormat = true;
             CompressionGraphTableShadingColor = Colors.LightGray;
             CompressionGraphTableFormatAlignment =  ParagraphAlignment.Center;
             CompressionGraphTableDefaultAlignment = ParagraphAlignment.Left;

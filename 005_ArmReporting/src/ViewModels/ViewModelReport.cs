@@ -141,7 +141,7 @@ namespace ArmReporting.ViewModels
         public int CompressionGraphTableColBorders { get; set; }
         public int CompressionGraphTableColSize { get; set; }
         public bool CompressionGraphTableFontBold { get; set; }
-        public bool CompresionGraphTableHeadingFormat { get; set; }
+        public bool CompressionGraphTableHeadingFormat { get; set; }
         public Color CompressionGraphTableShadingColor { get; set; }
         public ParagraphAlignment CompressionGraphTableFormatAlignment { get; set; }
         public ParagraphAlignment CompressionGraphTableDefaultAlignment { get; set; }
@@ -292,7 +292,7 @@ namespace ArmReporting.ViewModels
             ConfigTableOuterBordersVisible = rptProperties.ConfigTableOuterBordersVisible;
             ConfigTableInnerBordersVisible = rptProperties.ConfigTableInnerBordersVisible;
             ConfigTableLeftIndent = rptProperties.ConfigTableLeftIndent;
-            ConfigTableHeadingFormat = rptProperties.configTableHeadingFormat;
+            ConfigTableHeadingFormat = rptProperties.ConfigTableHeadingFormat;
             ConfigTableColBorders = rptProperties.ConfigTableColBorders;
             ConfigTableColSize = rptProperties.ConfigTableColSize;
             ConfigTableDefaultAlignment = rptProperties.ConfigTableDefaultAlignment;
@@ -340,7 +340,7 @@ namespace ArmReporting.ViewModels
             CompressionSummaryTableBordersVisible = rptProperties.CompressionSummaryTableBordersVisible;
             CompressionSummaryTableLeftIndent = rptProperties.CompressionSummaryTableLeftIndent;
             CompressionSummaryTableFontBold = rptProperties.CompressionSummaryTableFontBold;
-            CompressionSummaryTableHeadingFormat = rptProperties.CompresionSummaryTableHeadingFormat;
+            CompressionSummaryTableHeadingFormat = rptProperties.CompressionSummaryTableHeadingFormat;
             CompressionSummaryTableShadingColor = rptProperties.CompressionSummaryTableShadingColor;
             CompressionSummaryTableFormatAlignment = rptProperties.CompressionSummaryTableFormatAlignment;
             CompressionSummaryTableDefaultAlignment = rptProperties.CompressionSummaryTableDefaultAlignment;
@@ -352,7 +352,7 @@ namespace ArmReporting.ViewModels
             CompressionGraphTableBordersVisible = rptProperties.CompressionGraphTableBordersVisible;
             CompressionGraphTableLeftIndent = rptProperties.CompressionGraphTableLeftIndent;
             CompressionGraphTableFontBold = rptProperties.CompressionGraphTableFontBold;
-            CompresionGraphTableHeadingFormat = rptProperties.CompresionGraphTableHeadingFormat;
+            CompressionGraphTableHeadingFormat = rptProperties.CompressionGraphTableHeadingFormat;
             CompressionGraphTableShadingColor = rptProperties.CompressionGraphTableShadingColor;
             CompressionGraphTableFormatAlignment = rptProperties.CompressionGraphTableFormatAlignment;
             CompressionGraphTableDefaultAlignment = rptProperties.CompressionGraphTableDefaultAlignment;
@@ -1080,7 +1080,7 @@ namespace ArmReporting.ViewModels
 
 
             Row row = table.AddRow();
-            row.HeadingFormat = CompresionGraphTableHeadingFormat;
+            row.HeadingFormat = CompressionGraphTableHeadingFormat;
             row.Format.Alignment = CompressionGraphTableFormatAlignment;
             row.Format.Font.Bold = CompressionGraphTableFontBold;
             row.Shading.Color = CompressionGraphTableShadingColor;
