@@ -87,7 +87,7 @@ namespace ArmReporting.Helpers.DataProcessors
                 var compressionSeries = new LineSeries();
                 DataTag currentDataTag = new DataTag();
                 OxyColor compColor = OxyColors.Gray;
-                double activitytimems = 0;
+                double gapMs = 0;
 
 
                 DateTime startDate = TimeDefinition(eventStartDate);
@@ -122,17 +122,17 @@ namespace ArmReporting.Helpers.DataProcessors
                 {
                     if (compression.Item2.Contains("PROTOCOL") || compression.Item2.Contains("CONTINUOUS"))
                     {
-                        DateTime currentPause = TimeDefinition(compression.Item1);
-                        firstCompression = currentPause;
+                        DateTime strokeTime = TimeDefinition(compression.Item1);
+                        firstCompression = strokeTime;
                         // Gap between the end of the previous run's drawn strokes and the start of
                         // this run. Only gaps of one second or more count as pauses.
-                        activitytimems = (firstCompression - lastCompression).TotalMilliseconds;
+                        gapMs = (firstCompression - lastCompression).TotalMilliseconds;
 
-                        if (activitytimems >= 1000 && lastCompression != DateTime.MinValue)
+                        if (gapMs >= 1000 && lastCompression != DateTime.MinValue)
                         {
                             // This running total is overwritten after the loop, so only the
                             // overview entries keep these gaps.
-                            totalTimePaused += TimeSpan.FromMilliseconds(activitytimems);
+                            totalTimePaused += TimeSpan.FromMilliseconds(gapMs);
                             // On the very first pause the list may be empty, so the index throws
                             // and the catch appends a new entry. Otherwise, consecutive pauses
                             // merge into one entry.
@@ -142,16 +142,16 @@ namespace ArmReporting.Helpers.DataProcessors
                                 if (currentTag.Item1 == CompressionType.PAUSE.ToString())
                                 {
                                     var accumulatedTime = currentTag.Item2;
-                                    activityTimingGraphData[activityTimingGraphData.Count - 1] = Tuple.Create(CompressionType.PAUSE.ToString(), accumulatedTime + activitytimems);
+                                    activityTimingGraphData[activityTimingGraphData.Count - 1] = Tuple.Create(CompressionType.PAUSE.ToString(), accumulatedTime + gapMs);
                                 }
                                 else
                                 {
-                                    activityTimingGraphData.Add(Tuple.Create(CompressionType.PAUSE.ToString(), activitytimems));
+                                    activityTimingGraphData.Add(Tuple.Create(CompressionType.PAUSE.ToString(), gapMs));
                                 }
                             }
                             catch
                             {
-                                activityTimingGraphData.Add(Tuple.Create(CompressionType.PAUSE.ToString(), activitytimems));
+                                activityTimingGraphData.Add(Tuple.Create(CompressionType.PAUSE.ToString(), gapMs));
                             }
 
                         }
@@ -164,29 +164,29 @@ namespace ArmReporting.Helpers.DataProcessors
                             // accounting for Suspected technique
                             if (compression.Item2.Contains("PROTOCOL") && (loop % 30) == 0)
                             {
-                                currentPause = currentPause.AddMilliseconds(3000);  // if the count is divisible by 30 add an additional 3 seconds to the calculation
+                                strokeTime = strokeTime.AddMilliseconds(3000);  // if the count is divisible by 30 add an additional 3 seconds to the calculation
                             }
 
 
                             // Each compression is drawn as a trapezoid: 159 ms rising, 276 ms held
                             // at 2.2, and 159 ms falling. That is 594 ms in total, the same figure
                             // CompressionTime uses.
-                            compressionSeries.Points.Add(new DataPoint(DateTimeAxis.ToDouble(currentPause), 0));
-                            currentPause = currentPause.AddMilliseconds(159);  //45% of total 354 ms
+                            compressionSeries.Points.Add(new DataPoint(DateTimeAxis.ToDouble(strokeTime), 0));
+                            strokeTime = strokeTime.AddMilliseconds(159);  //45% of total 354 ms
 
-                            compressionSeries.Points.Add(new DataPoint(DateTimeAxis.ToDouble(currentPause), 2.2));
+                            compressionSeries.Points.Add(new DataPoint(DateTimeAxis.ToDouble(strokeTime), 2.2));
 
-                            currentPause = currentPause.AddMilliseconds(276);       // 78% of the total 354 ms         
-                            compressionSeries.Points.Add(new DataPoint(DateTimeAxis.ToDouble(currentPause), 2.2));
-                            currentPause = currentPause.AddMilliseconds(159);      //45% of total 354 ms
+                            strokeTime = strokeTime.AddMilliseconds(276);       // 78% of the total 354 ms         
+                            compressionSeries.Points.Add(new DataPoint(DateTimeAxis.ToDouble(strokeTime), 2.2));
+                            strokeTime = strokeTime.AddMilliseconds(159);      //45% of total 354 ms
 
-                            compressionSeries.Points.Add(new DataPoint(DateTimeAxis.ToDouble(currentPause), 0));
+                            compressionSeries.Points.Add(new DataPoint(DateTimeAxis.ToDouble(strokeTime), 0));
 
                             double leftAxisMax = compressionModel.Axes.First(ax => ax.IsXyAxis().Equals(true)).Maximum;
 
                             double leftAxisMin = compressionModel.Axes.First(ax => ax.IsXyAxis().Equals(true)).Minimum;
 
-                            double dt = DateTimeAxis.ToDouble(currentPause);
+                            double dt = DateTimeAxis.ToDouble(strokeTime);
                             if (compression.Item2.Contains("PROTOCOL"))
                             {
                                 compColor = colorProtocol;
@@ -214,7 +214,7 @@ namespace ArmReporting.Helpers.DataProcessors
 
                         // The end of this run's drawn strokes, including any 3-second gaps. It
                         // becomes the reference point for the next pause.
-                        lastCompression = currentPause;
+                        lastCompression = strokeTime;
                         var ms = (lastCompression - firstCompression).TotalMilliseconds;
                         if (ms > 0)
                         {
@@ -243,12 +243,12 @@ namespace ArmReporting.Helpers.DataProcessors
 
                 // Integer division, so only complete blocks of 30 count. For example, 65 protocol
                 // compressions give 2 × 3000 = 6000 ms.
-                int suspectedCompressions = (protocolCompressionCount / 30) * 3000;  // 3000 ms
+                int suspectedPauseMs = (protocolCompressionCount / 30) * 3000;  // 3000 ms
 
                 // The pause total is recomputed as active time minus CompressionTime (594 ms per
                 // compression) plus the protocol gaps. For example, 120,000 − 100 × 594 + 6000 =
                 // 66,600 ms.
-                totalTimePaused = TimeSpan.FromMilliseconds(activeDuration.TotalMilliseconds - CompressionTime + suspectedCompressions);
+                totalTimePaused = TimeSpan.FromMilliseconds(activeDuration.TotalMilliseconds - CompressionTime + suspectedPauseMs);
 
                 if (totalTimePaused.TotalMilliseconds < 0)
                 {
@@ -320,12 +320,12 @@ namespace ArmReporting.Helpers.DataProcessors
                 {
 
                     var sum = filteredList[inc + 1].Item3 + filteredList[inc - 1].Item3;
-                    var item1 = filteredList[inc - 1].Item1;
+                    var runTime = filteredList[inc - 1].Item1;
                     // compression and filteredList are the same list, so this reads the (inc+1)
                     // type, which equals the (inc−1) type.
-                    var item3 = compression[inc + 1].Item2;
-                    filteredList[inc - 1] = new Tuple<DateTime, string, double>(item1, item3, sum);
-                    filteredList[inc + 1] = new Tuple<DateTime, string, double>(filteredList[inc].Item1, item3, 0);
+                    var runType = compression[inc + 1].Item2;
+                    filteredList[inc - 1] = new Tuple<DateTime, string, double>(runTime, runType, sum);
+                    filteredList[inc + 1] = new Tuple<DateTime, string, double>(filteredList[inc].Item1, runType, 0);
 
                 }
 
@@ -336,10 +336,10 @@ namespace ArmReporting.Helpers.DataProcessors
             filteredList.RemoveAll(a => a.Item2.Contains("RUN") && a.Item3 == 0);
 
 
-            List<Tuple<DateTime, string, double>> _filteredList = new List<Tuple<DateTime, string, double>>();
+            List<Tuple<DateTime, string, double>> mergedList = new List<Tuple<DateTime, string, double>>();
             List<int> errList = new List<int>();
 
-            DateTime lastPause = DateTime.MinValue;
+            DateTime lastRunTime = DateTime.MinValue;
             string lastType = "";
             double lastCompressCount = 0;
 
@@ -350,15 +350,15 @@ namespace ArmReporting.Helpers.DataProcessors
                 // entries is kept.
                 if (!item.Item2.Contains("RUN"))
                 {
-                    if (lastPause == DateTime.MinValue)
+                    if (lastRunTime == DateTime.MinValue)
                     {
-                        _filteredList.Add(item);
+                        mergedList.Add(item);
                     }
                     else
                     {
-                        _filteredList.Add(Tuple.Create(lastPause, lastType, lastCompressCount));
-                        _filteredList.Add(item);
-                        lastPause = DateTime.MinValue;
+                        mergedList.Add(Tuple.Create(lastRunTime, lastType, lastCompressCount));
+                        mergedList.Add(item);
+                        lastRunTime = DateTime.MinValue;
                         lastType = "";
                         lastCompressCount = 0;
                     }
@@ -366,7 +366,7 @@ namespace ArmReporting.Helpers.DataProcessors
                     {
                         // Records the most recent RUN already written, meaning the run that the
                         // error interrupted.
-                        var errIndex = _filteredList.FindLastIndex(dt => dt.Item2.Contains("RUN"));
+                        var errIndex = mergedList.FindLastIndex(dt => dt.Item2.Contains("RUN"));
                         if (errIndex >= 0)
                         {
                             errList.Add(errIndex);
@@ -378,23 +378,23 @@ namespace ArmReporting.Helpers.DataProcessors
                 {
                     // A RUN at the same time and type as the pending one is summed into it rather
                     // than emitted twice.
-                    if (item.Item1 == lastPause && item.Item2 == lastType)
+                    if (item.Item1 == lastRunTime && item.Item2 == lastType)
                     {
-                        lastPause = item.Item1;
+                        lastRunTime = item.Item1;
                         lastType = item.Item2;
                         lastCompressCount = lastCompressCount + item.Item3;
                     }
                     else if (lastCompressCount == 0)
                     {
-                        lastPause = item.Item1;
+                        lastRunTime = item.Item1;
                         lastType = item.Item2;
                         lastCompressCount = item.Item3;
                     }
                     else
                     {
 
-                        _filteredList.Add(Tuple.Create(lastPause, lastType, lastCompressCount));
-                        lastPause = item.Item1;
+                        mergedList.Add(Tuple.Create(lastRunTime, lastType, lastCompressCount));
+                        lastRunTime = item.Item1;
                         lastType = item.Item2;
                         lastCompressCount = item.Item3;
                     }
@@ -402,9 +402,9 @@ namespace ArmReporting.Helpers.DataProcessors
 
             }
             // A run still pending when the history ends is written out last.
-            if (lastPause != DateTime.MinValue)
+            if (lastRunTime != DateTime.MinValue)
             {
-                _filteredList.Add(Tuple.Create(lastPause, lastType, lastCompressCount));
+                mergedList.Add(Tuple.Create(lastRunTime, lastType, lastCompressCount));
             }
 
             // Each error removes one compression from its run. Two errors after the same run
@@ -413,12 +413,12 @@ namespace ArmReporting.Helpers.DataProcessors
             {
                 if (item >= 0)
                 {
-                    var fixedCt = _filteredList[item].Item3 - 1;
-                    _filteredList[item] = Tuple.Create(_filteredList[item].Item1, _filteredList[item].Item2, fixedCt);
+                    var fixedCt = mergedList[item].Item3 - 1;
+                    mergedList[item] = Tuple.Create(mergedList[item].Item1, mergedList[item].Item2, fixedCt);
                 }
             }
 
-            return _filteredList;
+            return mergedList;
         }
 
     }

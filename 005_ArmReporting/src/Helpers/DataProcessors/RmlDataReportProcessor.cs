@@ -65,10 +65,10 @@ namespace ArmReporting.Helpers.DataProcessors
         {
             get
             {
-                var int1 = (int)selectedEvent.compressionsCt;
+                var recordedCount = (int)selectedEvent.compressionsCt;
 
-                if (totalCompressionCount < int1)
-                    return int1;
+                if (totalCompressionCount < recordedCount)
+                    return recordedCount;
                 else
                     return totalCompressionCount;
             }
@@ -108,13 +108,11 @@ namespace ArmReporting.Helpers.DataProcessors
                 double stroke_down_startpos = startpos;
 
 
-                // The names are swapped: startDateTemp holds the last compression's time and
-                // endDateTemp holds the first's. Every use below follows that swap.
                 GraphData LastMessage = dataList.FindLast(d => d.ContainsCompressionData == true);
                 GraphData firstMessage = dataList.Find(d => d.ContainsCompressionData == true);
 
-                DateTime startDateTemp = TimeDefinition(LastMessage.timestamp);
-                DateTime endDateTemp = TimeDefinition(firstMessage.timestamp);
+                DateTime finalCompressionDate = TimeDefinition(LastMessage.timestamp);
+                DateTime firstCompressionDate = TimeDefinition(firstMessage.timestamp);
 
                 double minCompressValTemp = selectedEvent.GetMinCompressionValue() * mmmultiplier;
                 double maxCompressValTemp = selectedEvent.GetMaxCompressionValue() * mmmultiplier;
@@ -133,7 +131,7 @@ namespace ArmReporting.Helpers.DataProcessors
                 // counts-only processor.
                 compressionDepth = maxCompressValTemp - stroke_down_startpos;
 
-                TimeSpan timeDiff = startDateTemp.Subtract(endDateTemp); ;
+                TimeSpan timeDiff = finalCompressionDate.Subtract(firstCompressionDate); ;
 
                 // Pads by 1.5 seconds per minute of compression span. A 4-minute span gives 6
                 // seconds.
@@ -145,7 +143,7 @@ namespace ArmReporting.Helpers.DataProcessors
                 double minValue = MinPistonLine - scalemargin - stroke_down_startpos;
                 double maxValue = MaxPistonLine + scalemargin - stroke_down_startpos;
 
-                PlotModel compressionModel = InitializeSingleCompressionPlot(endDateTemp.AddSeconds(dateOffSet * -1), startDateTemp.AddSeconds(dateOffSet), minValue, maxValue, selectedEvent);
+                PlotModel compressionModel = InitializeSingleCompressionPlot(firstCompressionDate.AddSeconds(dateOffSet * -1), finalCompressionDate.AddSeconds(dateOffSet), minValue, maxValue, selectedEvent);
 
                 #endregion
 
@@ -159,8 +157,8 @@ namespace ArmReporting.Helpers.DataProcessors
 
                 string compressionType = null;
                 DateTime lastCompression = default(DateTime);
-                double cpMs2 = 0;
-                double avgMs = 0;
+                double totalCpMs = 0;
+                double avgPosition = 0;
                 double activitytimems = 0;
                 double cpMs = 0;
 
@@ -204,11 +202,11 @@ namespace ArmReporting.Helpers.DataProcessors
 
                         try
                         {
-                            // Adds the previous stroke's time to the current activity entry. avgMs
+                            // Adds the previous stroke's time to the current activity entry. avgPosition
                             // still holds the previous stroke's value here, because it is reset
                             // only below. The very first append on an empty list throws and falls
                             // into the catch.
-                            if (cpMs > 0 && avgMs > 1)
+                            if (cpMs > 0 && avgPosition > 1)
                             {
                                 var currentTag = activityTimingGraphData[activityTimingGraphData.Count - 1];
 
@@ -244,7 +242,7 @@ namespace ArmReporting.Helpers.DataProcessors
                             // pauses.
                             double timediff_ms = timeDiff.TotalMilliseconds - msFor1Compression;
 
-                            if (currentDate >= endDateTemp.AddSeconds(1) && currentDate <= startDateTemp && timediff_ms >= 1000)
+                            if (currentDate >= firstCompressionDate.AddSeconds(1) && currentDate <= finalCompressionDate && timediff_ms >= 1000)
                             {
                                 tPause += TimeSpan.FromMilliseconds(timediff_ms);
 
@@ -277,13 +275,13 @@ namespace ArmReporting.Helpers.DataProcessors
 
                         #endregion
 
-                        avgMs = 0;
-                        List<double> _currentCompressions = new List<double>();
-                        List<double> _currentPauses = new List<double>();
-                        List<double> _currentPauses2 = new List<double>();
-                        List<double> _currentCompressions3 = new List<double>();
+                        avgPosition = 0;
+                        List<double> strokeDepths = new List<double>();
+                        List<double> strokeTimes = new List<double>();
+                        List<double> flexTimes = new List<double>();
+                        List<double> flexDepths = new List<double>();
 
-                        double i1 = .1;
+                        double fixedOffset = .1;
                         double cdist;
                         // A zero down position means no baseline shift. The 0.1 offset is
                         // subtracted only on the default path.
@@ -291,47 +289,47 @@ namespace ArmReporting.Helpers.DataProcessors
                             startpos = 0;
                         else
                             startpos = stroke_down_startpos;
-                        cdist = item.Stroke_down_position * mmmultiplier - i1 - startpos;
+                        cdist = item.Stroke_down_position * mmmultiplier - fixedOffset - startpos;
                         // Major version 2 subtracts the flex reading instead of the fixed 0.1
                         // offset.
                         if (selectedEvent.DeviceVersion.Major == 2)
                         {
                             cdist = (item.Stroke_down_position * mmmultiplier) - (item.Stroke_flex_mils) - startpos;
                         }
-                        _currentPauses2.Add(DateTimeAxis.ToDouble(currentDate));
-                        _currentCompressions3.Add(cdist);
+                        flexTimes.Add(DateTimeAxis.ToDouble(currentDate));
+                        flexDepths.Add(cdist);
 
                         cdist = ((item.Stroke_initial_pos * mmmultiplier) - startpos);
-                        _currentPauses.Add(DateTimeAxis.ToDouble(currentDate));
-                        _currentCompressions.Add(cdist);
+                        strokeTimes.Add(DateTimeAxis.ToDouble(currentDate));
+                        strokeDepths.Add(cdist);
                         // Stroke durations are divided by 100 before being used as milliseconds.
                         currentDate = currentDate.AddMilliseconds(item.Stroke_down_duration / 100);
 
 
                         cdist = item.Stroke_down_position * mmmultiplier - startpos;
-                        avgMs += cdist;
-                        _currentPauses.Add(DateTimeAxis.ToDouble(currentDate));
-                        _currentCompressions.Add(cdist);
+                        avgPosition += cdist;
+                        strokeTimes.Add(DateTimeAxis.ToDouble(currentDate));
+                        strokeDepths.Add(cdist);
 
                         currentDate = currentDate.AddMilliseconds(item.Stroke_hold_duration / 100);
 
                         cdist = (item.Stroke_hold_pos) * mmmultiplier - startpos;
-                        avgMs += cdist;
-                        _currentPauses.Add(DateTimeAxis.ToDouble(currentDate));
-                        _currentCompressions.Add(cdist);
+                        avgPosition += cdist;
+                        strokeTimes.Add(DateTimeAxis.ToDouble(currentDate));
+                        strokeDepths.Add(cdist);
 
                         currentDate = currentDate.AddMilliseconds(item.Stroke_up_duration / 100);
 
                         cdist = item.Stroke_end_pos * mmmultiplier - startpos;
-                        _currentPauses.Add(DateTimeAxis.ToDouble(currentDate));
-                        _currentCompressions.Add(cdist);
+                        strokeTimes.Add(DateTimeAxis.ToDouble(currentDate));
+                        strokeDepths.Add(cdist);
 
                         // The average of the down and hold positions. A positive value marks the
                         // message as a real stroke.
-                        avgMs = avgMs / 2;
-                        activitytimems = activitytimems + avgMs;
+                        avgPosition = avgPosition / 2;
+                        activitytimems = activitytimems + avgPosition;
 
-                        if (avgMs > 0)
+                        if (avgPosition > 0)
                         {
                             try
                             {
@@ -346,9 +344,9 @@ namespace ArmReporting.Helpers.DataProcessors
                                 }
 
                                 #region this code plots Depth
-                                for (int loop = 0; loop < _currentPauses.Count; loop++)
+                                for (int loop = 0; loop < strokeTimes.Count; loop++)
                                 {
-                                    compressionSeries.Points.Add(new DataPoint(_currentPauses[loop], _currentCompressions[loop]));
+                                    compressionSeries.Points.Add(new DataPoint(strokeTimes[loop], strokeDepths[loop]));
                                 }
                                 #endregion
 
@@ -363,9 +361,9 @@ namespace ArmReporting.Helpers.DataProcessors
                                     // implemented pause v depth break
                                     pauseSeries.LineStyle = OxyPlot.LineStyle.Dot;
 
-                                    for (int loop = 0; loop < _currentPauses2.Count; loop++)
+                                    for (int loop = 0; loop < flexTimes.Count; loop++)
                                     {
-                                        pauseSeries.Points.Add(new DataPoint(_currentPauses2[loop], _currentCompressions3[loop]));
+                                        pauseSeries.Points.Add(new DataPoint(flexTimes[loop], flexDepths[loop]));
                                     }
                                 }
                                 #endregion
@@ -381,7 +379,7 @@ namespace ArmReporting.Helpers.DataProcessors
                             // length.
                             cpMs = durationCompression + compressionms;
 
-                            cpMs2 += cpMs;
+                            totalCpMs += cpMs;
                             currentCpCount++;
 
 
@@ -401,7 +399,7 @@ namespace ArmReporting.Helpers.DataProcessors
                         double cp_x = item.Stroke_start;
 
                         // Depth per stroke; messages with no stroke add none.
-                        if (avgMs > 0)
+                        if (avgPosition > 0)
                             compressionDepths.Add(((item.Stroke_start - item.Stroke_down_position) * mmmultiplier * -1) - item.Stroke_flex_mils);
                         System.Console.WriteLine($"Stroke Start: {item.Stroke_start * mmmultiplier} Stroke Down Pos: {item.Stroke_down_position * mmmultiplier}" +
                             $" Flex mils {item.Stroke_flex_mils} " +
@@ -462,12 +460,12 @@ namespace ArmReporting.Helpers.DataProcessors
                     // Average throws on an empty list, which sends processing to the outer catch.
                     this.averageCompressionDepth = compressionDepths.Average();
                     Console.WriteLine(averageCompressionDepth);
-                    this.compressionTime = cpMs2;
+                    this.compressionTime = totalCpMs;
                     this.protocolCompressionCount = currentCprCount;
                     this.totalCompressionCount = currentCpCount;
-                    this.FirstValidCompressionTimestamp = endDateTemp;
+                    this.FirstValidCompressionTimestamp = firstCompressionDate;
                     // Adds an extra second to the final timestamp.
-                    this.FinalValidCompressionTimestamp = startDateTemp.Add(TimeSpan.FromMilliseconds(1000)); // add an extra second to account for the compression device processing / sampling time.
+                    this.FinalValidCompressionTimestamp = finalCompressionDate.Add(TimeSpan.FromMilliseconds(1000)); // add an extra second to account for the compression device processing / sampling time.
 
                     TimeSpan rmlPause = this.DetermineStartCompressionEvent(FirstValidCompressionTimestamp);
 
@@ -477,8 +475,8 @@ namespace ArmReporting.Helpers.DataProcessors
 
                     // Adds 297 ms for each complete block of 30 protocol compressions. For
                     // example, 95 protocol compressions give 3 × 297 = 891 ms.
-                    TimeSpan tempTspan = TimeSpan.FromMilliseconds((protocolCompressionCount / 30) * 297);
-                    totalTimePaused = tPause + tempTspan + rmlPause;
+                    TimeSpan protocolBreaks = TimeSpan.FromMilliseconds((protocolCompressionCount / 30) * 297);
+                    totalTimePaused = tPause + protocolBreaks + rmlPause;
                     if (compressionTime > activeDuration.TotalMilliseconds)
                         compressionTime = activeDuration.TotalMilliseconds;
 
