@@ -390,7 +390,6 @@ namespace ArmReporting.Helpers.DataProcessors
             compressionFraction = prctActive;
             double protocolCompsTime = 0d;
             double continuousCompTime = 0d;
-            double pausedTime = 0d;
 
 
             foreach (Tuple<string, double> row in this.CompressionOverViewData)

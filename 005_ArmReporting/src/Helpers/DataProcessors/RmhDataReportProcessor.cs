@@ -64,7 +64,7 @@ namespace ArmReporting.Helpers.DataProcessors
         {
             get
             {
-                return totalCompressionCount * 594;
+                return totalCompressionCount * msFor1Compression;
             }
         }
 
@@ -182,11 +182,6 @@ namespace ArmReporting.Helpers.DataProcessors
 
                             compressionSeries.Points.Add(new DataPoint(DateTimeAxis.ToDouble(strokeTime), 0));
 
-                            double leftAxisMax = compressionModel.Axes.First(ax => ax.IsXyAxis().Equals(true)).Maximum;
-
-                            double leftAxisMin = compressionModel.Axes.First(ax => ax.IsXyAxis().Equals(true)).Minimum;
-
-                            double dt = DateTimeAxis.ToDouble(strokeTime);
                             if (compression.Item2.Contains("PROTOCOL"))
                             {
                                 compColor = colorProtocol;

@@ -159,7 +159,6 @@ namespace ArmReporting.Helpers.DataProcessors
                 DateTime lastCompression = default(DateTime);
                 double totalCpMs = 0;
                 double avgPosition = 0;
-                double activitytimems = 0;
                 double cpMs = 0;
 
                 int currentCpCount = 0;
@@ -188,12 +187,6 @@ namespace ArmReporting.Helpers.DataProcessors
 
                         }
 
-
-                        double leftAxisMax = compressionModel.Axes.First(ax => ax.IsXyAxis().Equals(true)).Maximum;
-
-                        double leftAxisMin = compressionModel.Axes.First(ax => ax.IsXyAxis().Equals(true)).Minimum;
-
-                        double temp5 = DateTimeAxis.ToDouble(TimeDefinition(item.timestamp));
 
                         #region plotting
                         DateTime currentDate = TimeDefinition(item.timestamp);
@@ -327,7 +320,6 @@ namespace ArmReporting.Helpers.DataProcessors
                         // The average of the down and hold positions. A positive value marks the
                         // message as a real stroke.
                         avgPosition = avgPosition / 2;
-                        activitytimems = activitytimems + avgPosition;
 
                         if (avgPosition > 0)
                         {
@@ -372,12 +364,11 @@ namespace ArmReporting.Helpers.DataProcessors
 
                             var durationCompression = item.Stroke_down_duration / 100 + item.Stroke_hold_duration / 100
                                 + item.Stroke_up_duration / 100;
-                            double compressionms = msFor1Compression;
 
 
                             // Each stroke's time is its three phases plus one nominal compression
                             // length.
-                            cpMs = durationCompression + compressionms;
+                            cpMs = durationCompression + msFor1Compression;
 
                             totalCpMs += cpMs;
                             currentCpCount++;
@@ -390,13 +381,6 @@ namespace ArmReporting.Helpers.DataProcessors
 
                             pauseSeries.Color = OxyColors.Purple;
                         }
-
-                        // This local shadows the compressionDepth field set above, and is not
-                        // read.
-                        double compressionDepth = 0.132; // 3.33mm converted to inches 
-
-                        double cp_y = item.Stroke_end_pos;
-                        double cp_x = item.Stroke_start;
 
                         // Depth per stroke; messages with no stroke add none.
                         if (avgPosition > 0)
