@@ -380,7 +380,7 @@ namespace ArmReporting
                 foreach (DataEvent d in datacoll.GetEventsOnDate(date))
                 {
                     bool rescue = false;
-                    bool f_error = false;
+                    bool error = false;
                     if (d.compressionsCt > compressionsFor2Minutes)
                     {
                         rescue = true;
@@ -389,7 +389,7 @@ namespace ArmReporting
                     // Unlike the per-date header, only persistent severity-1 errors count here.
                     if (d.errors.Count(err => err.severity == 1 && err.persistent != 0) > 0)
                     {
-                        f_error = true;
+                        error = true;
                     }
 
                     LogInfoItem curLog = new LogInfoItem();
@@ -409,7 +409,7 @@ namespace ArmReporting
                     }
                     curLog.EventDuration = duration;
                     curLog.HasRescueEvent = rescue;
-                    curLog.HasError = f_error;
+                    curLog.HasError = error;
                     curLog.SourceType = d.SourceType;
                     newList.Add(curLog);
 

@@ -930,7 +930,7 @@ namespace ArmReporting.ViewModels
             row = table.AddRow();
             row.Cells[0].AddParagraph("Total Active Time");
             row.Cells[0].Format.Alignment = CompressionSummaryTableDefaultAlignment;
-            row.Cells[1].AddParagraph((new TimeSpan(activeDuration.Ticks)).ToString(@"hh\:mm\:ss"));
+            row.Cells[1].AddParagraph(activeDuration.ToString(@"hh\:mm\:ss"));
             row.Cells[1].Format.Alignment = CompressionSummaryTableDefaultAlignment;
 
             row = table.AddRow();
@@ -1179,9 +1179,9 @@ namespace ArmReporting.ViewModels
             // outside the constructor's try, so a missing or unreadable file throws out of the
             // constructor and no PDF is saved.
             // Same case as the settings folder: Mono keeps c:\ACC\Config and C:\acc\config apart.
-            string dr = File.ReadAllText(@"c:\ACC\Config\ReportXlate.json");
+            string xlateJson = File.ReadAllText(@"c:\ACC\Config\ReportXlate.json");
             ARMReporting.Helpers.ARMReportDictionary dictTran = new();
-            dictTran.LoadInformation(dr);
+            dictTran.LoadInformation(xlateJson);
 
 
             if (viewRptParams.UseLocalTime)
@@ -1248,12 +1248,12 @@ namespace ArmReporting.ViewModels
             string evtData = "";
             // Each entry's data is tried as a timestamp. Entries with a readable time become new
             // log rows; the others are handled below as untimed entries.
-            foreach (TagHeaders e2 in selectedEvent.TagList2StringList(useTags))
+            foreach (TagHeaders tagEntry in selectedEvent.TagList2StringList(useTags))
             {
                 DateTime time = default;
                 try
                 {
-                    DateTime.TryParse(e2.data, out time);
+                    DateTime.TryParse(tagEntry.data, out time);
                 }
                 catch
                 {
@@ -1271,7 +1271,7 @@ namespace ArmReporting.ViewModels
                     row.Shading.Color = Color.FromRgb(225, 225, 225);
 
                 }
-                ARMReporting.Helpers.AppString appstr = dictTran.LookupString(e2.dataType);
+                ARMReporting.Helpers.AppString appstr = dictTran.LookupString(tagEntry.dataType);
                 // Tags missing from the translation file still get a row, with this fixed notice
                 // in place of translated text.
                 if(appstr == null)
@@ -1294,25 +1294,25 @@ namespace ArmReporting.ViewModels
                     devEvent = devEvent.Substring(0, evtDash);
                 }
                 // DateTime.Parse of this string gives DateTime.MinValue, which is what TryParse
-                // leaves when e2.data is not a date. Such entries have no timestamp of their own:
+                // leaves when tagEntry.data is not a date. Such entries have no timestamp of their own:
                 // they are a battery ID, a battery charge, or text added to the row added last.
                 if (time.Equals(DateTime.Parse("0001/1/01 00:00:00")))
                 {
-                    if (e2.dataType == "BATTID")
+                    if (tagEntry.dataType == "BATTID")
                     {
                         // Battery IDs are left-padded to five digits, so "42" becomes "00042". For
                         // software versions starting "1.", the value is shown in hexadecimal
                         // instead, so "42" becomes "2A". Convert.ToInt32 throws on non-numeric
                         // data, and that exception is not caught here.
-                        string dataAnsi = String.Format("{0}", e2.data.PadLeft(5, '0'));
+                        string dataAnsi = String.Format("{0}", tagEntry.data.PadLeft(5, '0'));
                         if (viewRptParams.CfgMgr.DeviceSoftwareVersion.StartsWith("1."))
                         {
-                            dataAnsi = Convert.ToInt32(e2.data).ToString("X");
+                            dataAnsi = Convert.ToInt32(tagEntry.data).ToString("X");
                         }
                         
                         // A BATTID is reported only when it differs from the last one shown and is
                         // not "0". Repeated IDs therefore add no rows.
-                        if (dataAnsi != batt && e2.data != "0")
+                        if (dataAnsi != batt && tagEntry.data != "0")
                         {
                             // batt is non-empty once a battery has been shown. A different ID
                             // after that counts as a swap, and both the old and the new battery
@@ -1411,9 +1411,9 @@ namespace ArmReporting.ViewModels
                         }
 
                     }
-                    else if (e2.dataType == "BATTERY_CHARGE")
+                    else if (tagEntry.dataType == "BATTERY_CHARGE")
                     {
-                        batlvl.Add(e2.data);
+                        batlvl.Add(tagEntry.data);
                         // Only the two most recent charge readings are kept.
                         if (batlvl.Count > 2)
                             batlvl.RemoveAt(0);
