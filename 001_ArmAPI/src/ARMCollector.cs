@@ -135,7 +135,7 @@ namespace ArmAPI
             LogCollected = false;
             HistoryCollected = false;
 
-            currentARM.EnablepProgressUpdates = true;
+            currentARM.EnableProgressUpdates = true;
             currentARM.OnUpdateProgress += CurrentARM_OnUpdateProgress;
             currentARM.SetConfigManager(cfgMgr);
         }

@@ -170,7 +170,7 @@ namespace ArmAPI.ArmCore
             connected = false;
             // Only this constructor turns progress updates on; the parameterless one leaves them
             // false, so SendUpdateProgress stays silent until the property is set.
-            EnablepProgressUpdates = true;
+            EnableProgressUpdates = true;
 
 
             // The config manager and config file are created as in the parameterless constructor,
@@ -268,7 +268,7 @@ namespace ArmAPI.ArmCore
         /// <summary>
         /// Boole if progress updates are enabled
         /// </summary>
-        public bool EnablepProgressUpdates { get; set; }
+        public bool EnableProgressUpdates { get; set; }
         /// <summary>
         /// Cancels a file retrieve
         /// </summary>
@@ -1089,7 +1089,7 @@ namespace ArmAPI.ArmCore
         public UpdateProgress updateProg;
         private void SendUpdateProgress(int progress)
         {
-            if (!EnablepProgressUpdates) return;
+            if (!EnableProgressUpdates) return;
 
             // Negative values, which come from an unknown total, are shown as 33 and not as an
             // error. Values above 100 are capped.
