@@ -36,7 +36,7 @@ namespace ArmAPI.ArmCore
             int length = rawRcvData[rtncmd+2] + (rawRcvData[rtncmd + 3] << 8) -3;
             // The payload is taken from offset 6 of LastRespBytes, not from the position found in
             // rawRcvData.
-            if (!cfgMgr.SetConfig((ConfigCTAG)5, comm.LastRespBytes.ToArray(), 6, length))
+            if (!cfgMgr.SetConfig(ConfigCTAG.CTAG_MOTOR_CONFIG, comm.LastRespBytes.ToArray(), 6, length))
             {
                 LastCmdFailed = true;
                 return false;

@@ -39,7 +39,7 @@ namespace ArmAPI.ArmCore
 
             
             int length = rawRcvData[cmdrtn + 2] + (rawRcvData[cmdrtn + 3] << 8) - 3;
-            if (!cfgMgr.SetConfig((ConfigCTAG)3, comm.LastRespBytes.ToArray(), 6, length))
+            if (!cfgMgr.SetConfig(ConfigCTAG.CTAG_DEFAULT_PROTOCOL, comm.LastRespBytes.ToArray(), 6, length))
             {
                 LastCmdFailed = true;
                 return false;

@@ -700,7 +700,7 @@ namespace ArmAPI.ArmCore
         {
             string strval;
             // Config index 30 holds the device name; SetDeviceName writes to the same index.
-            bool bRet = GetConfig(30, out strval);
+            bool bRet = GetConfig((int)ConfigCTAG.CTAG_UNIT_NAME, out strval);
             if (!bRet)
             {
                 // On failure the cached name is cleared, so a stale name is not reported.
@@ -722,7 +722,7 @@ namespace ArmAPI.ArmCore
             if (deviceName.Count() > 60) //we can only send 62 bytes so truncate the string
                 deviceName = deviceName.Substring(0, 60);
             byte[] value = Encoding.ASCII.GetBytes(deviceName);
-            cmdConfig.PrepSetCfg(30, value);
+            cmdConfig.PrepSetCfg((int)ConfigCTAG.CTAG_UNIT_NAME, value);
             bool bRet = this.CommandHandler(ARMCmdIndex.Config, false);
             if (bRet)
                 DeviceName = deviceName;
@@ -1217,7 +1217,7 @@ namespace ArmAPI.ArmCore
             string strResp;
             // Reads config indexes 0 to 31. A non-timeout failure still records whatever value the
             // handler last held, and only a timeout aborts.
-            for (int c = 0; c < 32; c++)
+            for (int c = 0; c < (int)ConfigCTAG.CTAG_COUNT; c++)
             {
                 if (!GetConfig(c, out strResp))
                 {
