@@ -360,12 +360,12 @@ namespace ArmAPI
 
             // Over USB the link is raised to 576000 baud. Over Bluetooth the rate is only recorded
             // as 115200 and no change is sent, because the two values then match.
-            int baud = 576000;
+            int baud = CONSTANTS.BAUD_RATE_576000;
 
             if(connInfo.IsBluetooth)
             {
-                baud = 115200;
-                currentInfo.BaudRate = 115200;
+                baud = CONSTANTS.BAUD_RATE_115200;
+                currentInfo.BaudRate = CONSTANTS.BAUD_RATE_115200;
             }
 
             if(currentInfo.BaudRate != baud)
@@ -403,12 +403,12 @@ namespace ArmAPI
 
                 if (!currentInfo.IsBluetooth)
                 {
-                    if (!currentARM.SetBaudrate(19200))
+                    if (!currentARM.SetBaudrate(CONSTANTS.BAUD_RATE_19200))
                     {
                         currentARM.CleanupFailedConnection();
                         return SetLastError(CollectorErrors.failedrestorebaud);
                     }
-                    currentInfo.BaudRate = 19200;
+                    currentInfo.BaudRate = CONSTANTS.BAUD_RATE_19200;
 
                     // close old and reopen
                     if (!currentARM.ConnectToDevice(currentInfo.COMPort, currentInfo.BaudRate, currentInfo.IsBluetooth))
@@ -774,7 +774,7 @@ namespace ArmAPI
             int baudrate = -999;
 
             // Probing always starts at 19200 before searching for the unit's actual speed.
-            if (!tempDevice.InitSerial(connInfo.COMPort, 19200, false)) return false;
+            if (!tempDevice.InitSerial(connInfo.COMPort, CONSTANTS.BAUD_RATE_19200, false)) return false;
             baudrate = tempDevice.FindDeviceBaudRate();
 
             connInfo.BaudRate = baudrate;
@@ -822,7 +822,7 @@ namespace ArmAPI
 
             string port = currentInfo.COMPort;
 
-            if (!currentARM.InitSerial(port, 19200, false)) return baud;
+            if (!currentARM.InitSerial(port, CONSTANTS.BAUD_RATE_19200, false)) return baud;
             baud = currentARM.FindDeviceBaudRate();
             currentARM.ClosePort();
 

@@ -104,7 +104,7 @@ namespace ArmAPI.ArmCore
         protected bool connected = false;
         protected string currCOMPort = "";
         protected Stopwatch timeout = new Stopwatch();
-        protected int currBaudRate = 19200;
+        protected int currBaudRate = CONSTANTS.BAUD_RATE_19200;
         public Comm serialPort;
         protected string Version = "";
         protected string SerNum = "";
@@ -181,7 +181,7 @@ namespace ArmAPI.ArmCore
 
             // The port opens at 19200 regardless of the device's current rate; FindDeviceBaudRate
             // can locate the real rate.
-            serialPort = new Comm(comportName, 19200);
+            serialPort = new Comm(comportName, CONSTANTS.BAUD_RATE_19200);
             connected = serialPort.IsOpen();
             foreach (ARMCmdHandler cmd in listCommands)
                 cmd.SetSerialPort(serialPort);
@@ -1262,7 +1262,7 @@ namespace ArmAPI.ArmCore
             }
 
             // Only these four rates are accepted; anything else fails before the port is touched.
-            if (baudrate != 19200 && baudrate != 57600 && baudrate != 115200 && baudrate != 576000)
+            if (baudrate != CONSTANTS.BAUD_RATE_19200 && baudrate != CONSTANTS.BAUD_RATE_57600 && baudrate != CONSTANTS.BAUD_RATE_115200 && baudrate != CONSTANTS.BAUD_RATE_576000)
                 return false;
 
             try

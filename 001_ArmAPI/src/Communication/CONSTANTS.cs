@@ -169,10 +169,6 @@ namespace Communication
         ////////////////////////////////////////////////////////////////////////////
         // Specific BAUD RATES
         public static readonly int BAUD_RATE_19200 = 19200;
-        /// <summary>
-        /// Only 19200, 115200 and 576000 appear as literals in the collector, which writes them
-        /// there rather than using these fields.
-        /// </summary>
         public static readonly int BAUD_RATE_57600 = 57600;
         public static readonly int BAUD_RATE_115200 = 115200;
         public static readonly int BAUD_RATE_576000 = 576000;
