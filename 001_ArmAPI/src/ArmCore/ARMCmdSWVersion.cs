@@ -45,7 +45,7 @@ namespace ArmAPI.ArmCore
             }
 
             byte[] swstr = new byte[col];
-            byte[] swready = Array.ConvertAll(rawRcvData.ToArray(), (c => c));
+            byte[] swready = rawRcvData.ToArray();
 
             if (rawRcvData.Count() <= col)
             {

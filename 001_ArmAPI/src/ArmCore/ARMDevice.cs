@@ -898,7 +898,7 @@ namespace ArmAPI.ArmCore
                 // Handles the pointer wrapping past the end of a 1,000,000-byte circular area.
                 // Example: read 900,000 and write 100,000 give 200,000 bytes. When the pointers
                 // are equal it assumes a full buffer.
-                TotalBytes = ((int)1000000) - ReadPointer + LogWritePointer;
+                TotalBytes = 1000000 - ReadPointer + LogWritePointer;
             }
             else
             {
@@ -1027,7 +1027,7 @@ namespace ArmAPI.ArmCore
             }
             // The CRC covers only the unframed payload, seeded with 0xFFFF and stored low byte
             // first.
-            byte[] byarrcrc = Array.ConvertAll(lststrByteLst.ToArray(), Convert.ToByte);
+            byte[] byarrcrc = lststrByteLst.ToArray();
             byte[] bycalcCRC = ocrc.CRC16(byarrcrc, 0xFFFF);
             CurrFileCRC = bycalcCRC[0] + (bycalcCRC[1] << 8);
             return lststrByteLst;
