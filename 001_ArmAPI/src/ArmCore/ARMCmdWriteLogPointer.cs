@@ -35,10 +35,9 @@ namespace ArmAPI.ArmCore
                 return false;
             }
 
-            int pos = cmdrtn;
             // The four-byte little-endian pointer is read at offsets 5 to 8; the length check above
             // ensures cmdrtn + 8 is in range.
-            this.WritePointerLoc = rawRcvData[pos + 5] + (rawRcvData[pos + 6] << 8) + (rawRcvData[pos + 7] << 16) + (rawRcvData[pos + 8] << 24);
+            this.WritePointerLoc = rawRcvData[cmdrtn + 5] + (rawRcvData[cmdrtn + 6] << 8) + (rawRcvData[cmdrtn + 7] << 16) + (rawRcvData[cmdrtn + 8] << 24);
 
 
          return true;
