@@ -505,8 +505,8 @@ namespace ArmAPI
 
             SendUpdateConfigFileCompleted(conffile);
 
-            bool curr = currentARM.GetLogWritePointer();
-            bool hist = currentARM.GetReadPointer();
+            currentARM.GetLogWritePointer();
+            currentARM.GetReadPointer();
 
             // History is fetched only after the log succeeds; a failed log ends the thread without
             // trying history.
@@ -522,7 +522,7 @@ namespace ArmAPI
             LogCollected = true;
             SendUpdateLogFileCompleted(currentARM.RmlFilename);
 
-            curr = currentARM.GetHistoryWritePointer();
+            currentARM.GetHistoryWritePointer();
             succ = currentARM.GetHistory(filename + ".rmh");
             if (!succ)
             {
@@ -907,22 +907,22 @@ namespace ArmAPI
         private bool GetModuleInfo()
         {
             string serial, sw, fw, name;
-            int numOfRemote;
+            int strokesLimit;
 
             if (!currentARM.GetSerialNumber(out serial)) return SetLastError(CollectorErrors.cmdfailed);
             if (!currentARM.GetSoftwareVersion(out sw)) return SetLastError(CollectorErrors.cmdfailed);
             cfgMgr.SetVersion(sw);
             currentARM.GetDeviceName(out name);
 
-            int perc, byt;
-            string volt;
-            if (!currentARM.GetBatteryInfo(out perc, out byt, out volt)) return SetLastError(CollectorErrors.cmdfailed);
-            if (!currentARM.GetMotorConfig(out numOfRemote)) return SetLastError(CollectorErrors.cmdfailed);
+            int battSerNum, battCharge;
+            string battExpiration;
+            if (!currentARM.GetBatteryInfo(out battSerNum, out battCharge, out battExpiration)) return SetLastError(CollectorErrors.cmdfailed);
+            if (!currentARM.GetMotorConfig(out strokesLimit)) return SetLastError(CollectorErrors.cmdfailed);
             int tally;
             if (!currentARM.GetMotorTally(out tally)) return SetLastError(CollectorErrors.cmdfailed);
             if (!currentARM.GetBootVersion(out fw)) return SetLastError(CollectorErrors.cmdfailed);
-            int highProt, lowProt, type;
-            if (!currentARM.GetARMProtocol(out highProt, out lowProt, out type)) return SetLastError(CollectorErrors.cmdfailed);
+            int compressPerMin, compressDepth, nextMaint;
+            if (!currentARM.GetARMProtocol(out compressPerMin, out compressDepth, out nextMaint)) return SetLastError(CollectorErrors.cmdfailed);
 
             string time;
             if (!currentARM.GetDateTime(out time)) return SetLastError(CollectorErrors.cmdfailed);
