@@ -44,7 +44,7 @@ namespace ArmAPI.ArmCore
 
         public override bool ProcessCmd()
         {
-            byte[] datachk;
+            byte[] expectedReply;
             if (! base.ProcessCmd())
             {
                 return false;
@@ -52,21 +52,21 @@ namespace ArmAPI.ArmCore
 
             if (!isGetCmd)
             {
-                byte[] datcheck = this.rawRcvData.ToArray();
+                byte[] reply = this.rawRcvData.ToArray();
                 // setMaintMode is set by the last Prep call; the expected success reply must match
                 // the mode that was requested.
                 switch (setMaintMode)
                 {
                     case true:
-                        datachk = maintmodesuccess;
+                        expectedReply = maintmodesuccess;
                         break;
                     default:
-                        datachk = normmodesuccess;
+                        expectedReply = normmodesuccess;
                         break;
                 }
 
                 // The expected reply must appear in the received data as one contiguous run.
-                if (!ContainsRun(datcheck, datachk))
+                if (!ContainsRun(reply, expectedReply))
                 {
                     LastCmdFailed = true;
                     return false;
