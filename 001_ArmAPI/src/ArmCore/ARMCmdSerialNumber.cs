@@ -22,7 +22,7 @@ namespace ArmAPI.ArmCore
 
         public override bool ProcessCmd()
         {
-            List<int> rtncmd;
+            List<int> reply;
 
             if(! base.ProcessCmd())
             {
@@ -32,29 +32,29 @@ namespace ArmAPI.ArmCore
             int cmdrtn = CheckDataAndReturnStartPos(Communication.CONSTANTS.CMD_UNIT_SERIALNUMBER[1]);
             if (cmdrtn >= 0)
             {
-                rtncmd = new List<int>();
+                reply = new List<int>();
                 for (int i = cmdrtn; i < rawRcvData.Count(); i++)
                 {
-                    rtncmd.Add(rawRcvData[i]);
+                    reply.Add(rawRcvData[i]);
                 }
 
                 serialnumber = "";
-                if (rtncmd.Count > 4)
+                if (reply.Count > 4)
                 {
 
                     // Bytes 2 and 3 are a little-endian length that counts three bytes beyond the
                     // value; for example, length 7 gives a 4-byte value at offsets 5 to 8.
-                    int len = rtncmd[2] + (rtncmd[3] << 8) - 3;
-                    if (len > 0 && rtncmd.Count >= 5 + len)
+                    int len = reply[2] + (reply[3] << 8) - 3;
+                    if (len > 0 && reply.Count >= 5 + len)
                     {
 
                         switch (len)
                         {
                             case 2:
-                                serialnumber = (rtncmd[5] + (rtncmd[6] << 8)).ToString();
+                                serialnumber = (reply[5] + (reply[6] << 8)).ToString();
                                 break;
                             case 4:
-                                serialnumber = (rtncmd[5] + (rtncmd[6] << 8) + (rtncmd[7] << 16) + (rtncmd[8] << 24)).ToString();
+                                serialnumber = (reply[5] + (reply[6] << 8) + (reply[7] << 16) + (reply[8] << 24)).ToString();
                                 break;
                             default:
                                 break;
