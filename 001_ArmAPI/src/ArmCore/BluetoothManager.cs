@@ -214,14 +214,14 @@ namespace ArmAPI.ArmCore
                         // BluetoothAddress.ToString().
                         if (devid.Contains(deviceaddr))
                         {
-                            var btaddr = caption.IndexOf("(") + 1;
+                            var portStart = caption.IndexOf("(") + 1;
                             // Takes the text between the first "(" and the last ")", for example
                             // "COM7" from "Standard Serial over Bluetooth link (COM7)".
-                            var lastaddr = caption.LastIndexOf(")") - btaddr;
+                            var portLength = caption.LastIndexOf(")") - portStart;
                             // An entry of this device that names no port is passed over.
-                            if (btaddr == 0 || lastaddr < 0)
+                            if (portStart == 0 || portLength < 0)
                                 break;
-                            string comport = caption.Substring(btaddr, lastaddr);
+                            string comport = caption.Substring(portStart, portLength);
                             BluetoothComports[deviceaddr] = comport;
                             break;
                         }
