@@ -269,7 +269,7 @@ namespace ArmAPI.ArmCore
                                 lastAckVal = lastRcvd[0];
                                 // A one-byte reply of 0x09 or 0x15 ends the read at once, and the
                                 // first byte is kept as the ack value.
-                                if ((lastRcvd[0] == 0x09) || (lastRcvd[0] == 0x15))
+                                if ((lastRcvd[0] == 0x09) || (lastRcvd[0] == CMD_RESPONSE_NAK))
                                 {
                                     break;
                                 }        
