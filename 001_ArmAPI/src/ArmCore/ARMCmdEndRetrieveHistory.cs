@@ -7,7 +7,7 @@ namespace ArmAPI.ArmCore
     /// </summary>
     public class ARMCmdEndRetrieveHistory : ARMCmdHandler
     {
-        byte[] historyTerminateSuccess = new byte[] { 33, 0x0b, 0x00, 0x00, 0xcb, 0x35 };
+        byte[] historyTerminateSuccess = new byte[] { 0x21, 0x0b, 0x00, 0x00, 0xcb, 0x35 };
         public ARMCmdEndRetrieveHistory()
         {
             command = new byte[] { 0x3f, 0x0b, 0x01, 0x00, 0x00 };
