@@ -135,7 +135,7 @@ namespace ArmAPI
             LogCollected = false;
             HistoryCollected = false;
 
-            currentARM.EnablepProgressUpdates = true;
+            currentARM.EnableProgressUpdates = true;
             currentARM.OnUpdateProgress += CurrentARM_OnUpdateProgress;
             currentARM.SetConfigManager(cfgMgr);
         }
@@ -360,12 +360,12 @@ namespace ArmAPI
 
             // Over USB the link is raised to 576000 baud. Over Bluetooth the rate is only recorded
             // as 115200 and no change is sent, because the two values then match.
-            int baud = 576000;
+            int baud = CONSTANTS.BAUD_RATE_576000;
 
             if(connInfo.IsBluetooth)
             {
-                baud = 115200;
-                currentInfo.BaudRate = 115200;
+                baud = CONSTANTS.BAUD_RATE_115200;
+                currentInfo.BaudRate = CONSTANTS.BAUD_RATE_115200;
             }
 
             if(currentInfo.BaudRate != baud)
@@ -403,12 +403,12 @@ namespace ArmAPI
 
                 if (!currentInfo.IsBluetooth)
                 {
-                    if (!currentARM.SetBaudrate(19200))
+                    if (!currentARM.SetBaudrate(CONSTANTS.BAUD_RATE_19200))
                     {
                         currentARM.CleanupFailedConnection();
                         return SetLastError(CollectorErrors.failedrestorebaud);
                     }
-                    currentInfo.BaudRate = 19200;
+                    currentInfo.BaudRate = CONSTANTS.BAUD_RATE_19200;
 
                     // close old and reopen
                     if (!currentARM.ConnectToDevice(currentInfo.COMPort, currentInfo.BaudRate, currentInfo.IsBluetooth))
@@ -505,8 +505,8 @@ namespace ArmAPI
 
             SendUpdateConfigFileCompleted(conffile);
 
-            bool curr = currentARM.GetLogWritePointer();
-            bool hist = currentARM.GetReadPointer();
+            currentARM.GetLogWritePointer();
+            currentARM.GetReadPointer();
 
             // History is fetched only after the log succeeds; a failed log ends the thread without
             // trying history.
@@ -522,7 +522,7 @@ namespace ArmAPI
             LogCollected = true;
             SendUpdateLogFileCompleted(currentARM.RmlFilename);
 
-            curr = currentARM.GetHistoryWritePointer();
+            currentARM.GetHistoryWritePointer();
             succ = currentARM.GetHistory(filename + ".rmh");
             if (!succ)
             {
@@ -774,7 +774,7 @@ namespace ArmAPI
             int baudrate = -999;
 
             // Probing always starts at 19200 before searching for the unit's actual speed.
-            if (!tempDevice.InitSerial(connInfo.COMPort, 19200, false)) return false;
+            if (!tempDevice.InitSerial(connInfo.COMPort, CONSTANTS.BAUD_RATE_19200, false)) return false;
             baudrate = tempDevice.FindDeviceBaudRate();
 
             connInfo.BaudRate = baudrate;
@@ -822,7 +822,7 @@ namespace ArmAPI
 
             string port = currentInfo.COMPort;
 
-            if (!currentARM.InitSerial(port, 19200, false)) return baud;
+            if (!currentARM.InitSerial(port, CONSTANTS.BAUD_RATE_19200, false)) return baud;
             baud = currentARM.FindDeviceBaudRate();
             currentARM.ClosePort();
 
@@ -907,22 +907,22 @@ namespace ArmAPI
         private bool GetModuleInfo()
         {
             string serial, sw, fw, name;
-            int numOfRemote;
+            int strokesLimit;
 
             if (!currentARM.GetSerialNumber(out serial)) return SetLastError(CollectorErrors.cmdfailed);
             if (!currentARM.GetSoftwareVersion(out sw)) return SetLastError(CollectorErrors.cmdfailed);
             cfgMgr.SetVersion(sw);
             currentARM.GetDeviceName(out name);
 
-            int perc, byt;
-            string volt;
-            if (!currentARM.GetBatteryInfo(out perc, out byt, out volt)) return SetLastError(CollectorErrors.cmdfailed);
-            if (!currentARM.GetMotorConfig(out numOfRemote)) return SetLastError(CollectorErrors.cmdfailed);
+            int battSerNum, battCharge;
+            string battExpiration;
+            if (!currentARM.GetBatteryInfo(out battSerNum, out battCharge, out battExpiration)) return SetLastError(CollectorErrors.cmdfailed);
+            if (!currentARM.GetMotorConfig(out strokesLimit)) return SetLastError(CollectorErrors.cmdfailed);
             int tally;
             if (!currentARM.GetMotorTally(out tally)) return SetLastError(CollectorErrors.cmdfailed);
             if (!currentARM.GetBootVersion(out fw)) return SetLastError(CollectorErrors.cmdfailed);
-            int highProt, lowProt, type;
-            if (!currentARM.GetARMProtocol(out highProt, out lowProt, out type)) return SetLastError(CollectorErrors.cmdfailed);
+            int compressPerMin, compressDepth, nextMaint;
+            if (!currentARM.GetARMProtocol(out compressPerMin, out compressDepth, out nextMaint)) return SetLastError(CollectorErrors.cmdfailed);
 
             string time;
             if (!currentARM.GetDateTime(out time)) return SetLastError(CollectorErrors.cmdfailed);

@@ -104,7 +104,7 @@ namespace ArmAPI.ArmCore
         protected bool connected = false;
         protected string currCOMPort = "";
         protected Stopwatch timeout = new Stopwatch();
-        protected int currBaudRate = 19200;
+        protected int currBaudRate = CONSTANTS.BAUD_RATE_19200;
         public Comm serialPort;
         protected string Version = "";
         protected string SerNum = "";
@@ -170,7 +170,7 @@ namespace ArmAPI.ArmCore
             connected = false;
             // Only this constructor turns progress updates on; the parameterless one leaves them
             // false, so SendUpdateProgress stays silent until the property is set.
-            EnablepProgressUpdates = true;
+            EnableProgressUpdates = true;
 
 
             // The config manager and config file are created as in the parameterless constructor,
@@ -181,7 +181,7 @@ namespace ArmAPI.ArmCore
 
             // The port opens at 19200 regardless of the device's current rate; FindDeviceBaudRate
             // can locate the real rate.
-            serialPort = new Comm(comportName, 19200);
+            serialPort = new Comm(comportName, CONSTANTS.BAUD_RATE_19200);
             connected = serialPort.IsOpen();
             foreach (ARMCmdHandler cmd in listCommands)
                 cmd.SetSerialPort(serialPort);
@@ -268,7 +268,7 @@ namespace ArmAPI.ArmCore
         /// <summary>
         /// Boole if progress updates are enabled
         /// </summary>
-        public bool EnablepProgressUpdates { get; set; }
+        public bool EnableProgressUpdates { get; set; }
         /// <summary>
         /// Cancels a file retrieve
         /// </summary>
@@ -700,7 +700,7 @@ namespace ArmAPI.ArmCore
         {
             string strval;
             // Config index 30 holds the device name; SetDeviceName writes to the same index.
-            bool bRet = GetConfig(30, out strval);
+            bool bRet = GetConfig((int)ConfigCTAG.CTAG_UNIT_NAME, out strval);
             if (!bRet)
             {
                 // On failure the cached name is cleared, so a stale name is not reported.
@@ -722,7 +722,7 @@ namespace ArmAPI.ArmCore
             if (deviceName.Count() > 60) //we can only send 62 bytes so truncate the string
                 deviceName = deviceName.Substring(0, 60);
             byte[] value = Encoding.ASCII.GetBytes(deviceName);
-            cmdConfig.PrepSetCfg(30, value);
+            cmdConfig.PrepSetCfg((int)ConfigCTAG.CTAG_UNIT_NAME, value);
             bool bRet = this.CommandHandler(ARMCmdIndex.Config, false);
             if (bRet)
                 DeviceName = deviceName;
@@ -898,7 +898,7 @@ namespace ArmAPI.ArmCore
                 // Handles the pointer wrapping past the end of a 1,000,000-byte circular area.
                 // Example: read 900,000 and write 100,000 give 200,000 bytes. When the pointers
                 // are equal it assumes a full buffer.
-                TotalBytes = ((int)1000000) - ReadPointer + LogWritePointer;
+                TotalBytes = 1000000 - ReadPointer + LogWritePointer;
             }
             else
             {
@@ -1027,7 +1027,7 @@ namespace ArmAPI.ArmCore
             }
             // The CRC covers only the unframed payload, seeded with 0xFFFF and stored low byte
             // first.
-            byte[] byarrcrc = Array.ConvertAll(lststrByteLst.ToArray(), Convert.ToByte);
+            byte[] byarrcrc = lststrByteLst.ToArray();
             byte[] bycalcCRC = ocrc.CRC16(byarrcrc, 0xFFFF);
             CurrFileCRC = bycalcCRC[0] + (bycalcCRC[1] << 8);
             return lststrByteLst;
@@ -1089,7 +1089,7 @@ namespace ArmAPI.ArmCore
         public UpdateProgress updateProg;
         private void SendUpdateProgress(int progress)
         {
-            if (!EnablepProgressUpdates) return;
+            if (!EnableProgressUpdates) return;
 
             // Negative values, which come from an unknown total, are shown as 33 and not as an
             // error. Values above 100 are capped.
@@ -1217,7 +1217,7 @@ namespace ArmAPI.ArmCore
             string strResp;
             // Reads config indexes 0 to 31. A non-timeout failure still records whatever value the
             // handler last held, and only a timeout aborts.
-            for (int c = 0; c < 32; c++)
+            for (int c = 0; c < (int)ConfigCTAG.CTAG_COUNT; c++)
             {
                 if (!GetConfig(c, out strResp))
                 {
@@ -1262,7 +1262,7 @@ namespace ArmAPI.ArmCore
             }
 
             // Only these four rates are accepted; anything else fails before the port is touched.
-            if (baudrate != 19200 && baudrate != 57600 && baudrate != 115200 && baudrate != 576000)
+            if (baudrate != CONSTANTS.BAUD_RATE_19200 && baudrate != CONSTANTS.BAUD_RATE_57600 && baudrate != CONSTANTS.BAUD_RATE_115200 && baudrate != CONSTANTS.BAUD_RATE_576000)
                 return false;
 
             try
