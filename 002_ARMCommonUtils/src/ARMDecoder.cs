@@ -363,10 +363,8 @@ namespace ARMCommonUtils
                 }
             }
 
-            Dictionary<string, byte[]> rawConfig = new Dictionary<string, byte[]>();
-
             //Pull raw config items
-            rawConfig = RMC.GetConfig();
+            Dictionary<string, byte[]> rawConfig = RMC.GetConfig();
             foreach (KeyValuePair<string, byte[]> currentComp in rawConfig)
             {
                 if (compressed.ContainsKey(currentComp.Key))

@@ -380,11 +380,11 @@ namespace ArmReporting.Helpers.DataProcessors
                                 currentCprCount++;
 
                             pauseSeries.Color = OxyColors.Purple;
+
+                            // Depth per stroke; messages with no stroke add none.
+                            compressionDepths.Add(((item.Stroke_start - item.Stroke_down_position) * mmmultiplier * -1) - item.Stroke_flex_mils);
                         }
 
-                        // Depth per stroke; messages with no stroke add none.
-                        if (avgPosition > 0)
-                            compressionDepths.Add(((item.Stroke_start - item.Stroke_down_position) * mmmultiplier * -1) - item.Stroke_flex_mils);
                         System.Console.WriteLine($"Stroke Start: {item.Stroke_start * mmmultiplier} Stroke Down Pos: {item.Stroke_down_position * mmmultiplier}" +
                             $" Flex mils {item.Stroke_flex_mils} " +
                             $"Stroke End Pos: {item.Stroke_end_pos * mmmultiplier} Stroke " +
