@@ -300,8 +300,12 @@ namespace ArmAPI
             timerFindPorts.Elapsed -= TimerFindPorts_Elapsed;
             timerKeepAndCheckAlive.Elapsed -= TimerKeepAndCheckAlive_Elapsed;
 
+            // Aborted between two commands, under the device's command lock: aborted while it
+            // waited for a reply, that reply would come in as the answer to the disconnect's
+            // first command.
             if (threadRetrieveData != null && threadRetrieveData.IsAlive)
-                threadRetrieveData.Abort();
+                lock (currentARM)
+                    threadRetrieveData.Abort();
             // The aborted thread cannot clear the flag itself, so the next download could not start.
             retrievingdata = false;
 
