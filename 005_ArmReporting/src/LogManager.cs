@@ -468,17 +468,18 @@ namespace ArmReporting
                     else if(LoadAllFiles(logfile))
                     {
                         // Called for its side effect of filling UniqueDates; its returned list is
-                        // overwritten on the next line, which takes the dates newest first as it does.
+                        // overwritten below, where the dates are taken newest first as it does.
                         aux = GetEventHeaderInfo();
-                        
-                        aux = GetEventsInfo(Enumerable.Reverse(UniqueDates).ToList());
 
-                        // Null here means neither log nor history loaded, so no summary file is
+                        // Null here means neither log nor history loaded (an empty config left by a
+                        // stopped download), so no dates were filled and no summary file is
                         // written for this device file.
                         if (aux == null)
                         {
                             continue;
                         }
+
+                        aux = GetEventsInfo(Enumerable.Reverse(UniqueDates).ToList());
 
                         logSum = new LogSummary(aux, logfile);
                         logSum.SaveFile();

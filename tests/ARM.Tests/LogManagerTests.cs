@@ -126,6 +126,19 @@ namespace ARM.Tests
         }
 
         [Fact]
+        public void AnEmptyConfigLeftByAStoppedDownloadIsPassedOver()
+        {
+            string work = SampleUnit.MakeWorkingDir("empty");
+            File.WriteAllBytes(SampleUnit.Rmc(work).Replace("20261203_141500", "20261214_173825"), new byte[0]);
+            var rm = SampleUnit.Reports(work);
+
+            // The second listing reads the sample's summary, so no dates are left from loading it.
+            new LogManager { LogFiles = rm.CurrentDataFiles }.GetEvents(SampleUnit.Serial);
+            var events = new LogManager { LogFiles = rm.CurrentDataFiles }.GetEvents(SampleUnit.Serial);
+            Assert.Equal(new[] { RescueDay, ErrorDay }, events.Select(e => e.EventDate));
+        }
+
+        [Fact]
         public void EventsKeepTheirLastGraphPointBatteryInsertionAndWallAdapter()
         {
             var lm = new LogManager();
