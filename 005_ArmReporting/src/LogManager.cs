@@ -467,14 +467,11 @@ namespace ArmReporting
                     }
                     else if(LoadAllFiles(logfile))
                     {
-                        // Called for its side effect of filling UniqueDates; its returned list is
-                        // overwritten below, where the dates are taken newest first as it does.
-                        aux = GetEventHeaderInfo();
-
-                        // Null here means neither log nor history loaded (an empty config left by a
-                        // stopped download), so no dates were filled and no summary file is
-                        // written for this device file.
-                        if (aux == null)
+                        // Called for its side effect of filling UniqueDates, which are taken below
+                        // newest first as it does. Null means neither log nor history loaded (an
+                        // empty config left by a stopped download), so no dates were filled and
+                        // no summary file is written for this device file.
+                        if (GetEventHeaderInfo() == null)
                         {
                             continue;
                         }
