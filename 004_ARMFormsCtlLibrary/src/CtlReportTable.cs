@@ -497,6 +497,9 @@ namespace ARMFormsCtlLibrary
             // because when changing the datasource, the
             // "SelectedIndexChanged" event would not fire.
             //================================================================
+            // A dropdown left empty at load (no reports yet) gets "ALL" at index 0 first.
+            if (tscomboSerNums.Items.Count == 0)
+                tscomboSerNums.Items.Add("ALL");
             if (!tscomboSerNums.Items.Contains(sn))
                 tscomboSerNums.Items.Add(sn);
 

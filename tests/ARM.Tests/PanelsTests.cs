@@ -215,6 +215,8 @@ namespace ARM.Tests
             // The new report is listed, selected and shown: three pages in the viewer.
             Assert.Equal(pdf, ((PublishedReportItem)reports.SelectedObject).ReportName);
             Assert.Equal(3, Find<ReportViewer>(form).PageCount);
+            // The working folder had no reports: the serial comes after "ALL".
+            Assert.Equal(new[] { "ALL", Serial }, ((ToolStripComboBox)reportTools.Items["tscomboSerNums"]).Items.Cast<string>());
         }
 
         [Fact]
